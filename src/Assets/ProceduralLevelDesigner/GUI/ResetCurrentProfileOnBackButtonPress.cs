@@ -1,0 +1,13 @@
+using UnityEngine;
+
+public class ResetCurrentProfileOnBackButtonPress : MonoBehaviour {
+	void Start () 
+	{
+		UserProfileManager.ActiveProfile = null;
+	}
+
+	void Update()
+	{
+
+	}
+}

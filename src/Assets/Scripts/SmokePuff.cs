@@ -1,0 +1,21 @@
+using UnityEngine;
+
+public class SmokePuff : MonoBehaviour
+{
+    public AudioClip explosionSfx;
+
+    public static void Create(Vector3 position)
+    {
+        GameObject particleSys = (GameObject)Instantiate(Resources.Load("Parts/ExplosionParticleEffect"));
+        particleSys.transform.position = position;
+
+    }
+
+    void Start()
+    {
+        IxrinixAudioManager.Instance.PlaySFX3D(explosionSfx, transform);
+
+        Destroy(gameObject, 0.5f);
+    }
+    
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class FaceSpriteCollection : ScriptableObject
+{
+	public Sprite glasses;
+	public Sprite moustache;
+	public Sprite freckles;
+}

@@ -1,0 +1,24 @@
+using UnityEngine;
+
+public class CameraScroll : MonoBehaviour
+{
+    public Transform objectToScroll;
+    public bool isEnabled = true;
+    public float multiplier = 10;
+
+    // Start is called before the first frame update
+    void Start()
+    {
+
+    }
+
+    public void ScrollInput(Vector2 pos)
+    {
+        var v2Multiplier = multiplier / 2;
+        pos = pos * multiplier;
+        pos.x -= v2Multiplier; //half of the size of the plane on x-axis
+        pos.y -= v2Multiplier; //half of the size of the plane on y-axis
+
+        objectToScroll.localPosition = new Vector3(pos.x, objectToScroll.position.y, pos.y);
+    }
+}
