@@ -13,7 +13,7 @@ public class SmokePuff : MonoBehaviour
 
     void Start()
     {
-        IxrinixAudioManager.Instance.PlaySFX3D(explosionSfx, transform);
+        AudioManager.Instance.PlaySFX3D(explosionSfx, transform);
 
         Destroy(gameObject, 0.5f);
     }

@@ -98,7 +98,7 @@ public class JoyEffectController : MonoBehaviour {
 					{
 						_isDone[i] = true;
 						stars[i].localScale = Vector3.zero;
-						IxrinixAudioManager.Instance.PlaySFXWithPitch((AudioClip)Resources.Load("Sound/SFX/GUI/star"), 1f + i * 0.15f * nrStarsDivisor);
+						AudioManager.Instance.PlaySFXWithPitch((AudioClip)Resources.Load("Sound/SFX/GUI/star"), 1f + i * 0.15f * nrStarsDivisor);
 					}
 				}
 			}

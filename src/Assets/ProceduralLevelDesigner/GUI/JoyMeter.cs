@@ -139,7 +139,7 @@ public class JoyMeter : MonoBehaviour
 					
 					if(currentReward.isLevelUp)
 					{
-						IxrinixAudioManager.Instance.PlaySFX((AudioClip)Resources.Load("Sound/SFX/GUI/levelUp"));
+						AudioManager.Instance.PlaySFX((AudioClip)Resources.Load("Sound/SFX/GUI/levelUp"));
 						levelParticles.Play();
 						levelText.text = "" + currentReward.toLevel;
 						levelTextHighlight.text = levelText.text;

@@ -74,7 +74,7 @@ public class AvatarPortrait : MonoBehaviour
 		medalAnimator.SetBool("GetMedalEffect", true);
 		
 		
-		IxrinixAudioManager.Instance.PlaySFX(Resources.Load<AudioClip>("Sound/SFX/GUI/reward"));
+		AudioManager.Instance.PlaySFX(Resources.Load<AudioClip>("Sound/SFX/GUI/reward"));
 		
 	}
 	

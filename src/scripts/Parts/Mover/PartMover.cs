@@ -353,7 +353,7 @@ IPointerDownHandler
 			if(wasCreatedFromMenu)
 			{
 				IxrinixAnalytics.CreatedObjectFromMenu(part.CleanName);
-				IxrinixAudioManager.Instance.PlaySFX(DefaultAudio.Instance.createPartAudio);
+				AudioManager.Instance.PlaySFX(DefaultAudio.Instance.createPartAudio);
 			}
 			else if (part.IsCharacter && !part.IsAnimal)
 			{
@@ -361,11 +361,11 @@ IPointerDownHandler
 			}
 			else if(part.pickupAudio != null && GameController.InPlayMode)
 			{
-				IxrinixAudioManager.Instance.PlaySFX(part.pickupAudio);
+				AudioManager.Instance.PlaySFX(part.pickupAudio);
 			}
 			else
 			{
-				IxrinixAudioManager.Instance.PlaySFX(DefaultAudio.Instance.pickupPartAudio);
+				AudioManager.Instance.PlaySFX(DefaultAudio.Instance.pickupPartAudio);
 			}
 
 			if(GameController.InPlayMode)
@@ -532,11 +532,11 @@ IPointerDownHandler
 			}
 			else if(part.dropAudio != null)
 			{
-				IxrinixAudioManager.Instance.PlaySFX(part.dropAudio);
+				AudioManager.Instance.PlaySFX(part.dropAudio);
 			}
 			else
 			{
-				IxrinixAudioManager.Instance.PlaySFX(DefaultAudio.Instance.dropPartAudio);
+				AudioManager.Instance.PlaySFX(DefaultAudio.Instance.dropPartAudio);
 			}
 
 			if (!part.IsInContainer())
@@ -581,7 +581,7 @@ IPointerDownHandler
 		}
 		else
 		{
-			IxrinixAudioManager.Instance.PlaySFX(DefaultAudio.Instance.destroyPartAudio);
+			AudioManager.Instance.PlaySFX(DefaultAudio.Instance.destroyPartAudio);
 			GameEventManager.ThrowOnPlayCharacter2DAnimationEvent(Character2D.AnimationType.Suprised);
 
 			Destroy(part.GameObject);
@@ -631,8 +631,8 @@ IPointerDownHandler
 		
 		if(eventData == null || !BuildGUI.PointerIsOverTouchShield(eventData))
 		{
-			if (part.trainGarageDropAudio != null) IxrinixAudioManager.Instance.PlaySFX(part.trainGarageDropAudio);
-			else IxrinixAudioManager.Instance.PlaySFX(DefaultAudio.Instance.trainGarageDropAudio);
+			if (part.trainGarageDropAudio != null) AudioManager.Instance.PlaySFX(part.trainGarageDropAudio);
+			else AudioManager.Instance.PlaySFX(DefaultAudio.Instance.trainGarageDropAudio);
 			
 			OnDrop(eventData);
 			
@@ -673,11 +673,11 @@ IPointerDownHandler
 		}
 		else if(part.dropAudio != null)
 		{
-			IxrinixAudioManager.Instance.PlaySFX(part.dropAudio);
+			AudioManager.Instance.PlaySFX(part.dropAudio);
 		}
 		else
 		{
-			IxrinixAudioManager.Instance.PlaySFX(DefaultAudio.Instance.dropPartAudio);
+			AudioManager.Instance.PlaySFX(DefaultAudio.Instance.dropPartAudio);
 		}
 
 		if(Part.currentSelectedPart == part)

@@ -204,7 +204,7 @@ public class SavedLevelsMenu : MonoBehaviour
 		bool canSwipeDirection = instance.CanSwipeDirection(swipeDirection);
 		if (canSwipeDirection && Mathf.Abs(deltaX) > instance.distBetweenIcons / 6.0f)
 		{
-			IxrinixAudioManager.Instance.PlaySFX(Resources.Load<AudioClip>("Sound/SFX/GUI/moveCamera"));
+			AudioManager.Instance.PlaySFX(Resources.Load<AudioClip>("Sound/SFX/GUI/moveCamera"));
 
 			// If we swiped we should instead keep moving. Move the number of units the other direction.
 			float movementDirection = deltaX < 0 ? -1 : 1;
@@ -214,7 +214,7 @@ public class SavedLevelsMenu : MonoBehaviour
 		{
 			if(!canSwipeDirection)
 			{
-				IxrinixAudioManager.Instance.PlaySFX(Resources.Load<AudioClip>("Sound/SFX/GUI/error2"));
+				AudioManager.Instance.PlaySFX(Resources.Load<AudioClip>("Sound/SFX/GUI/error2"));
 			}
 
 			float movementDirection = deltaX < 0 ? 1 : -1;

@@ -314,7 +314,7 @@ public class LandVehicle : Vehicle
         {
             if (collisionAudio.Length > 0)
             {
-                IxrinixAudioManager.Instance.PlaySFX(collisionAudio[Random.Range(0, collisionAudio.Length)]);
+                AudioManager.Instance.PlaySFX(collisionAudio[Random.Range(0, collisionAudio.Length)]);
             }
             if (collision.collider != null)
             {

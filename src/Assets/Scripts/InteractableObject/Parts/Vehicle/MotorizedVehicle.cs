@@ -108,7 +108,7 @@ public class MotorizedVehicle : Vehicle
 
     public override bool IsMoving()
     {
-        if (_pathingAI.GetMotionState() == MotionState.Moving)
+        if (_pathingAI.GetMotionState() == MotionState.running)
             return true;
         else
             return false;

@@ -1,0 +1,25 @@
+// The start of the program: it does the host's part that Unity would do. It builds the first scene that
+// APP_SETTINGS names, steps the frame loop and reads one command a line from standard input:
+//   tap <path | x y>                 press and release on an object (by its path) or at a screen point
+//   drag <path | x y> <x y> [steps]  press, move to the point in steps, release
+//   type <text> | done | cancel      the on-screen keyboard
+//   key <Escape|Return|...>          a key for this frame (Escape is Android's back key)
+//   wait <seconds>                   run frames
+//   show [path]                      the scene's objects, or one object with its components' fields
+//   quit
+using System;
+
+public static class Program
+{
+	public static void Main(string[] args)
+	{
+		Host.Start();
+		string line;
+		Console.Write("> ");
+		while ((line = Console.ReadLine()) != null)
+		{
+			if (!Host.Execute(line)) break;
+			Console.Write("> ");
+		}
+	}
+}

@@ -1,0 +1,5 @@
+public enum MotionState
+{
+	running,
+	stopped
+}

@@ -1,0 +1,57 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+/// <summary>
+/// A part with seats for characters (passenger wagons, stations, cars).
+/// </summary>
+public class CharacterContainer : PartComponent
+{
+	public Transform[] characterSlots;
+	public bool CanContainAnimals;
+
+	List<CharacterSlot> slots = new List<CharacterSlot>();
+	bool characterPickupEnabled = true;
+
+	public override void Init(Part initializer)
+	{
+		base.Init(initializer);
+		part.MakeCharacterContainer(this);
+		for (int i = 0; i < characterSlots.Length; i++)
+		{
+			slots.Add(new CharacterSlot(this, characterSlots[i]));
+		}
+	}
+
+	public bool CanContain(Part other)
+	{
+		if (!other.IsCharacter || (other.IsAnimal && !CanContainAnimals))
+		{
+			return false;
+		}
+		for (int i = 0; i < slots.Count; i++)
+		{
+			if (slots[i].character == null) return true;
+		}
+		return false;
+	}
+
+	public bool IsEmpty()
+	{
+		return GetAllContainedCharacters().Count == 0;
+	}
+
+	public List<Character> GetAllContainedCharacters()
+	{
+		List<Character> characters = new List<Character>();
+		for (int i = 0; i < slots.Count; i++)
+		{
+			if (slots[i].character != null) characters.Add(slots[i].character);
+		}
+		return characters;
+	}
+
+	public void EnableCharacterPickup(bool enable)
+	{
+		characterPickupEnabled = enable;
+	}
+}

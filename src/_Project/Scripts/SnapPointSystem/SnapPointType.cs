@@ -1,0 +1,5 @@
+public enum SnapPointType
+{
+	Rail,
+	Road
+}

@@ -1,0 +1,5 @@
+public enum SnapType
+{
+	Hole,
+	Peg
+}

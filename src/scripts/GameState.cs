@@ -1,0 +1,7 @@
+public enum GameState
+{
+	PlayMode,
+	BuildMode,
+	TrainGarageMode,
+	FreezeMode
+}

@@ -1,0 +1,163 @@
+// Stand-in for the Unity engine (UnityEngine, UnityEngine.Audio, UnityEngine.Analytics): Animator, audio,
+// particles, renderers and canvases keep their parameters and state; nothing is drawn or heard.
+// Analytics prints the events it is sent. Not Unity's code: written from the game's calls.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine.Audio;
+
+namespace UnityEngine
+{
+	public class Animator : Behaviour
+	{
+		internal readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
+		static readonly Dictionary<int, string> hashes = new Dictionary<int, string>();
+		public float speed { get; set; }
+		public bool isInitialized { get { return go != null && go.activeInHierarchy; } }
+		public string CurrentState { get; private set; }
+		public Animator() { speed = 1; }
+
+		public static int StringToHash(string name) { int h = name.GetHashCode(); hashes[h] = name; return h; }
+		static string Name(int id) { string n; return hashes.TryGetValue(id, out n) ? n : id.ToString(); }
+		public void SetBool(string name, bool value) { parameters[name] = value; }
+		public void SetBool(int id, bool value) { SetBool(Name(id), value); }
+		public bool GetBool(string name) { object v; return parameters.TryGetValue(name, out v) && v is bool && (bool)v; }
+		public void SetFloat(int id, float value) { parameters[Name(id)] = value; }
+		public void SetFloat(string name, float value) { parameters[name] = value; }
+		public void SetTrigger(string name) { parameters[name] = "trigger"; }
+		public void SetTrigger(int id) { SetTrigger(Name(id)); }
+		public void Play(string stateName) { CurrentState = stateName; }
+		public override string ToString() { return string.Join(", ", parameters.Select(kv => kv.Key + "=" + kv.Value)); }
+	}
+
+	public class AudioListener : Behaviour { }
+
+	public class AudioSource : Behaviour
+	{
+		float playingUntil = -1;
+		public AudioClip clip { get; set; }
+		public bool loop { get; set; }
+		public float pitch { get; set; }
+		public float volume { get; set; }
+		public bool playOnAwake { get; set; }
+		public AudioMixerGroup outputAudioMixerGroup { get; set; }
+		public AudioClip LastPlayed { get; private set; }
+		public AudioSource() { pitch = 1; volume = 1; }
+
+		public bool isPlaying { get { return loop && playingUntil >= 0 || Time.time < playingUntil; } }
+		public void Play() { LastPlayed = clip; playingUntil = clip == null ? -1 : Time.time + clip.length; }
+		public void PlayOneShot(AudioClip clip) { PlayOneShot(clip, 1); }
+		public void PlayOneShot(AudioClip clip, float volumeScale)
+		{
+			LastPlayed = clip;
+			if (clip != null) playingUntil = Math.Max(playingUntil, Time.time + clip.length);
+		}
+		public void Stop() { playingUntil = -1; }
+	}
+
+	public class ParticleSystem : Component
+	{
+		public struct EmissionModule
+		{
+			internal ParticleSystem system;
+			public bool enabled { get { return system.emissionEnabled; } set { system.emissionEnabled = value; } }
+		}
+		internal bool emissionEnabled = true;
+		public bool isPlaying { get; private set; }
+		public int Emitted { get; private set; }
+		public EmissionModule emission { get { return new EmissionModule { system = this }; } }
+		public void Play() { isPlaying = true; }
+		public void Stop() { isPlaying = false; }
+		public void Pause() { isPlaying = false; }
+		public void Clear() { Emitted = 0; }
+		public void Emit(int count) { Emitted += count; }
+	}
+
+	public class Renderer : Component
+	{
+		MaterialPropertyBlock block = new MaterialPropertyBlock();
+		Material mat;
+		public bool enabled { get; set; }
+		public Renderer() { enabled = true; }
+		public Material material { get { return mat ?? (mat = new Material { name = name }); } set { mat = value; } }
+		public Material sharedMaterial { get { return material; } set { mat = value; } }
+		public void GetPropertyBlock(MaterialPropertyBlock dest)
+		{
+			dest.colors.Clear();
+			foreach (KeyValuePair<int, Color> kv in block.colors) dest.colors[kv.Key] = kv.Value;
+		}
+		public void SetPropertyBlock(MaterialPropertyBlock properties)
+		{
+			block = new MaterialPropertyBlock();
+			foreach (KeyValuePair<int, Color> kv in properties.colors) block.colors[kv.Key] = kv.Value;
+		}
+	}
+
+	public class MeshRenderer : Renderer { }
+	public class SpriteRenderer : Renderer { public Sprite sprite { get; set; } }
+	public class Light : Behaviour { public float intensity { get; set; } }
+
+	public class Canvas : Behaviour { }
+
+	public class CanvasRenderer : Component
+	{
+		public float Alpha { get; private set; }
+		public CanvasRenderer() { Alpha = 1; }
+		public void SetAlpha(float alpha) { Alpha = alpha; }
+	}
+
+	public static class Gizmos
+	{
+		public static Color color { get; set; }
+		public static void DrawSphere(Vector3 center, float radius) { }
+		public static void DrawWireCube(Vector3 center, Vector3 size) { }
+	}
+}
+
+namespace UnityEngine.Audio
+{
+	public class AudioMixerGroup : Object { }
+
+	public class AudioMixerSnapshot : Object
+	{
+		internal AudioMixer mixer;
+		public void TransitionTo(float timeToReach) { if (mixer != null) mixer.CurrentSnapshot = name; }
+	}
+
+	public class AudioMixer : Object
+	{
+		readonly Dictionary<string, float> values = new Dictionary<string, float>();
+		readonly Dictionary<string, AudioMixerSnapshot> snapshots = new Dictionary<string, AudioMixerSnapshot>();
+		readonly Dictionary<string, AudioMixerGroup> groups = new Dictionary<string, AudioMixerGroup>();
+		public string CurrentSnapshot { get; internal set; }
+
+		public bool SetFloat(string name, float value) { values[name] = value; return true; }
+		public bool GetFloat(string name, out float value) { return values.TryGetValue(name, out value); }
+		public AudioMixerSnapshot FindSnapshot(string name)
+		{
+			AudioMixerSnapshot s;
+			if (!snapshots.TryGetValue(name, out s)) snapshots[name] = s = new AudioMixerSnapshot { name = name, mixer = this };
+			return s;
+		}
+		public AudioMixerGroup[] FindMatchingGroups(string subPath)
+		{
+			AudioMixerGroup g;
+			if (!groups.TryGetValue(subPath, out g)) groups[subPath] = g = new AudioMixerGroup { name = subPath };
+			return new[] { g };
+		}
+	}
+}
+
+namespace UnityEngine.Analytics
+{
+	public enum AnalyticsResult { Ok = 0, NotInitialized = 1, AnalyticsDisabled = 2 }
+
+	public static class Analytics
+	{
+		public static AnalyticsResult CustomEvent(string customEventName, IDictionary<string, object> eventData)
+		{
+			Debug.Log("[Analytics] " + customEventName + (eventData == null ? "" : " " + string.Join(", ", eventData.Select(kv => kv.Key + "=" + kv.Value))));
+			return AnalyticsResult.Ok;
+		}
+	}
+}

@@ -1,0 +1,501 @@
+// Stand-in for the Unity engine (UnityEngine): the player loop (life cycle messages, coroutines, Invoke,
+// Destroy at the end of the frame), scenes, Time, Application, Screen, PlayerPrefs and keyboard input.
+// Engine is the stand-in's own machinery: the host (example/) steps frames and loads scenes through it.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+
+namespace UnityEngine
+{
+	public static class Engine
+	{
+		static readonly List<GameObject> roots = new List<GameObject>();
+		internal static readonly HashSet<GameObject> persistent = new HashSet<GameObject>();
+		static readonly List<Coroutine> coroutines = new List<Coroutine>();
+		static readonly List<KeyValuePair<float, Action>> timed = new List<KeyValuePair<float, Action>>();
+		static readonly List<Object> destroyQueue = new List<Object>();
+		static float fixedAccumulator;
+		static string pendingScene;
+		static AsyncOperation pendingOperation;
+
+		/// <summary>Where Debug.Log and the stand-in's prints go.</summary>
+		public static Action<string> Output = Console.WriteLine;
+		/// <summary>Builds a scene's root objects by name; set by the host.</summary>
+		public static Action<string> SceneBuilder;
+		public static string ActiveScene { get; private set; }
+		public static int FrameCount { get; private set; }
+
+		internal static void Print(string s) { if (Output != null) Output(s); }
+
+		/// <summary>Forgets every object and timer: a fresh start of the player (tests use it).</summary>
+		public static void Reset()
+		{
+			roots.Clear(); persistent.Clear(); coroutines.Clear(); timed.Clear(); destroyQueue.Clear();
+			pendingScene = null; pendingOperation = null; ActiveScene = null; fixedAccumulator = 0;
+			Time.Reset(); Input.Reset(); Resources.ClearCache(); PlayerPrefs.Forget(); EventSystems.EventSystem.current = null;
+		}
+
+		public static IEnumerable<GameObject> Roots { get { return roots.ToList(); } }
+
+		internal static void AddRoot(GameObject go) { if (!roots.Contains(go)) roots.Add(go); }
+		internal static void RemoveRoot(GameObject go) { roots.Remove(go); }
+		internal static void SetAsset(GameObject go, bool asset)
+		{
+			go.isAsset = asset;
+			if (asset) roots.Remove(go);
+			foreach (Transform c in go.tr.children) SetAsset(c.gameObject, asset);
+		}
+
+		internal static IEnumerable<GameObject> AllSceneObjects()
+		{
+			foreach (GameObject r in roots.ToList())
+				foreach (GameObject go in Walk(r)) yield return go;
+		}
+		static IEnumerable<GameObject> Walk(GameObject go)
+		{
+			yield return go;
+			foreach (Transform c in go.tr.children.ToList())
+				foreach (GameObject g in Walk(c.gameObject)) yield return g;
+		}
+
+		/// <summary>Finds a scene object by its path of names from a root ("Canvas/Panel/Button").</summary>
+		public static GameObject FindPath(string path)
+		{
+			string[] parts = path.Trim('/').Split(new[] { '/' }, 2);
+			foreach (GameObject r in roots.ToList())
+				if (r.name == parts[0] && !r.destroyed)
+				{
+					if (parts.Length == 1) return r;
+					Transform t = r.tr.Find(parts[1]);
+					if (t != null) return t.gameObject;
+				}
+			return null;
+		}
+
+		public static string PathOf(GameObject go)
+		{
+			string p = go.name;
+			for (Transform t = go.tr.parent; t != null; t = t.parent) p = t.name + "/" + p;
+			return p;
+		}
+
+		// ---- life cycle ----
+
+		static readonly Dictionary<string, MethodInfo> methodCache = new Dictionary<string, MethodInfo>();
+
+		static MethodInfo FindMethod(Type type, string name)
+		{
+			string key = type.FullName + ":" + name;
+			MethodInfo m;
+			if (methodCache.TryGetValue(key, out m)) return m;
+			for (Type t = type; m == null && t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+				m = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+					.FirstOrDefault(x => x.Name == name && x.GetParameters().Length <= 1);
+			methodCache[key] = m;
+			return m;
+		}
+
+		internal static bool Has(MonoBehaviour mb, string name) { return FindMethod(mb.GetType(), name) != null; }
+
+		/// <summary>Sends a Unity message (Awake, Update, OnTriggerEnter, ...) to one script, if it has it.</summary>
+		public static object Call(MonoBehaviour mb, string name, object arg)
+		{
+			MethodInfo m = FindMethod(mb.GetType(), name);
+			if (m == null) return null;
+			object result;
+			try
+			{
+				result = m.Invoke(mb, m.GetParameters().Length == 1 ? new[] { arg } : null);
+			}
+			catch (TargetInvocationException e)
+			{
+				System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+				throw;
+			}
+			IEnumerator routine = result as IEnumerator;
+			if (routine != null && (name == "Start" || name.StartsWith("On"))) StartCoroutine(mb, routine);
+			return result;
+		}
+
+		internal static void Awaken(Component c)
+		{
+			MonoBehaviour mb = c as MonoBehaviour;
+			if (mb == null || mb.destroyed) return;
+			if (!mb.awoken) { mb.awoken = true; Call(mb, "Awake", null); }
+			if (mb.enabled && !mb.destroyed && mb.go.activeInHierarchy) Call(mb, "OnEnable", null);
+		}
+
+		internal static void Activate(GameObject go)
+		{
+			foreach (GameObject g in Walk(go).Where(g => g.activeInHierarchy).ToList())
+				foreach (Component c in g.components.ToList()) Awaken(c);
+		}
+
+		internal static void Deactivate(GameObject go)
+		{
+			foreach (GameObject g in Walk(go).Where(g => g.activeInHierarchy).ToList())
+			{
+				foreach (MonoBehaviour mb in g.components.OfType<MonoBehaviour>().ToList())
+					if (mb.enabled && mb.awoken) Call(mb, "OnDisable", null);
+				coroutines.RemoveAll(co => co.owner.go == g);
+			}
+		}
+
+		static List<MonoBehaviour> LiveScripts()
+		{
+			List<MonoBehaviour> list = new List<MonoBehaviour>();
+			foreach (GameObject go in AllSceneObjects())
+				if (go.activeInHierarchy)
+					foreach (Component c in go.components)
+						if (c is MonoBehaviour && ((MonoBehaviour)c).enabled && !c.destroyed) list.Add((MonoBehaviour)c);
+			return list;
+		}
+
+		static void Send(string message)
+		{
+			foreach (MonoBehaviour mb in LiveScripts())
+				if (!mb.destroyed && mb.enabled && mb.go.activeInHierarchy && Has(mb, message)) Call(mb, message, null);
+		}
+
+		/// <summary>Runs one frame of the player loop with a fixed delta time.</summary>
+		public static void Step()
+		{
+			foreach (MonoBehaviour mb in LiveScripts())
+				if (!mb.started && mb.awoken && !mb.destroyed) { mb.started = true; Call(mb, "Start", null); }
+
+			fixedAccumulator += Time.deltaTime;
+			while (fixedAccumulator >= Time.fixedDeltaTime - 1e-6f)
+			{
+				fixedAccumulator -= Time.fixedDeltaTime;
+				Send("FixedUpdate");
+				Physics.Simulate();
+				Resume(y => y is WaitForFixedUpdate);
+			}
+
+			Send("Update");
+			Resume(y => (y == null && resumeFrameCheck) || (y is WaitForSeconds && ((WaitForSeconds)y).until <= Time.time)
+				|| (y is AsyncOperation && ((AsyncOperation)y).isDone) || (y is Coroutine && ((Coroutine)y).done));
+			foreach (KeyValuePair<float, Action> t in timed.Where(t => t.Key <= Time.time).ToList())
+			{
+				timed.Remove(t);
+				t.Value();
+			}
+			Send("LateUpdate");
+			Resume(y => y is WaitForEndOfFrame);
+			FlushDestroyed();
+
+			if (pendingScene != null) LoadPendingScene();
+			Time.Advance();
+			FrameCount++;
+		}
+
+		/// <summary>Steps frames for the given seconds of game time.</summary>
+		public static void Run(float seconds)
+		{
+			int frames = Math.Max(1, (int)Math.Round(seconds / Time.deltaTime));
+			for (int i = 0; i < frames; i++) Step();
+		}
+
+		// ---- coroutines and Invoke ----
+
+		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
+		{
+			Coroutine co = new Coroutine { owner = owner };
+			co.stack.Push(routine);
+			coroutines.Add(co);
+			Advance(co);
+			return co;
+		}
+
+		internal static void StopCoroutine(MonoBehaviour owner, IEnumerator routine)
+		{
+			foreach (Coroutine co in coroutines.Where(c => c.owner == owner && (routine == null || c.stack.Contains(routine))).ToList())
+				co.stopped = true;
+		}
+
+		static void Advance(Coroutine co)
+		{
+			while (!co.stopped && co.stack.Count > 0)
+			{
+				if (Object.IsNull(co.owner) || !co.owner.go.activeInHierarchy) { co.stopped = true; break; }
+				IEnumerator top = co.stack.Peek();
+				if (!top.MoveNext()) { co.stack.Pop(); continue; }
+				object y = top.Current;
+				if (y is IEnumerator) { co.stack.Push((IEnumerator)y); continue; }
+				if (y is WaitForSeconds) ((WaitForSeconds)y).until = Time.time + ((WaitForSeconds)y).seconds;
+				co.waiting = y;
+				co.frame = FrameCount;
+				return;
+			}
+			co.done = true;
+			coroutines.Remove(co);
+		}
+
+		static bool resumeFrameCheck;
+
+		static void Resume(Func<object, bool> ready)
+		{
+			foreach (Coroutine co in coroutines.ToList())
+			{
+				if (co.stopped || Object.IsNull(co.owner)) { coroutines.Remove(co); co.done = true; continue; }
+				resumeFrameCheck = co.frame < FrameCount;
+				if (co.waiting is Coroutine && ((Coroutine)co.waiting).done && ready(co.waiting) || !(co.waiting is Coroutine) && ready(co.waiting))
+				{
+					co.waiting = null;
+					Advance(co);
+				}
+			}
+		}
+
+		internal static void Invoke(MonoBehaviour mb, string method, float delay)
+		{
+			timed.Add(new KeyValuePair<float, Action>(Time.time + delay, () => { if (!Object.IsNull(mb)) Call(mb, method, null); }));
+		}
+		internal static void CancelInvoke(MonoBehaviour mb) { timed.Clear(); }
+		/// <summary>Runs an action after a delay in game time (the stand-in's own timers).</summary>
+		public static void After(float delay, Action action) { timed.Add(new KeyValuePair<float, Action>(Time.time + delay, action)); }
+
+		// ---- destruction ----
+
+		internal static void Destroy(Object obj, float delay)
+		{
+			if (Object.IsNull(obj)) return;
+			if (delay > 0) { After(delay, () => Destroy(obj, 0)); return; }
+			if (!destroyQueue.Contains(obj)) destroyQueue.Add(obj);
+		}
+
+		static void FlushDestroyed()
+		{
+			while (destroyQueue.Count > 0)
+			{
+				Object o = destroyQueue[0];
+				destroyQueue.RemoveAt(0);
+				DestroyNow(o);
+			}
+		}
+
+		internal static void DestroyNow(Object obj)
+		{
+			if (Object.IsNull(obj)) return;
+			GameObject go = obj as GameObject;
+			if (go == null && obj is Transform) go = ((Transform)obj).gameObject;
+			if (go != null)
+			{
+				if (go.activeInHierarchy) Deactivate(go);
+				foreach (GameObject g in Walk(go).Reverse().ToList())
+				{
+					foreach (MonoBehaviour mb in g.components.OfType<MonoBehaviour>())
+						if (mb.awoken) Call(mb, "OnDestroy", null);
+					foreach (Component c in g.components) { c.destroyed = true; Physics.Forget(c); }
+					g.destroyed = true;
+				}
+				if (go.tr.parent != null) go.tr.parent.children.Remove(go.tr);
+				roots.Remove(go);
+				persistent.Remove(go);
+				return;
+			}
+			Component comp = obj as Component;
+			if (comp != null)
+			{
+				MonoBehaviour mb = comp as MonoBehaviour;
+				if (mb != null && mb.enabled && mb.awoken && mb.go.activeInHierarchy) Call(mb, "OnDisable", null);
+				if (mb != null && mb.awoken) Call(mb, "OnDestroy", null);
+				comp.destroyed = true;
+				Physics.Forget(comp);
+				comp.go.components.Remove(comp);
+				return;
+			}
+			obj.destroyed = true;
+		}
+
+		// ---- scenes ----
+
+		internal static AsyncOperation RequestScene(string name)
+		{
+			pendingScene = name;
+			pendingOperation = new AsyncOperation();
+			return pendingOperation;
+		}
+
+		/// <summary>Destroys the scene's objects (all but DontDestroyOnLoad ones) and has the host build the named scene.</summary>
+		public static void LoadScene(string name)
+		{
+			foreach (GameObject r in roots.ToList())
+				if (!persistent.Contains(r)) DestroyNow(r);
+			ActiveScene = name;
+			Print("[scene] " + name);
+			if (SceneBuilder != null) SceneBuilder(name);
+		}
+
+		static void LoadPendingScene()
+		{
+			string name = pendingScene;
+			AsyncOperation op = pendingOperation;
+			pendingScene = null;
+			LoadScene(name);
+			op.isDone = true;
+		}
+	}
+
+	public class YieldInstruction { }
+	public class WaitForEndOfFrame : YieldInstruction { }
+	public class WaitForFixedUpdate : YieldInstruction { }
+	public class WaitForSeconds : YieldInstruction
+	{
+		internal float seconds, until;
+		public WaitForSeconds(float seconds) { this.seconds = seconds; }
+	}
+	public class AsyncOperation : YieldInstruction { public bool isDone { get; internal set; } }
+	public class Coroutine : YieldInstruction
+	{
+		internal MonoBehaviour owner;
+		internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
+		internal object waiting;
+		internal bool stopped, done;
+		internal int frame;
+	}
+
+	public static class Time
+	{
+		static float now;
+		public static float deltaTime { get; private set; }
+		public static float smoothDeltaTime { get { return deltaTime; } }
+		public static float fixedDeltaTime { get; set; }
+		public static float time { get { return now; } }
+		public static float timeScale { get; set; }
+		internal static void Reset() { now = 0; deltaTime = 1f / 30f; fixedDeltaTime = 0.02f; timeScale = 1; }
+		internal static void Advance() { now += deltaTime; }
+		static Time() { Reset(); }
+	}
+
+	public enum RuntimePlatform { OSXEditor = 0, WindowsEditor = 7, Android = 11, LinuxPlayer = 13 }
+	public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
+
+	public static class Application
+	{
+		/// <summary>The saved data folder: $TRAINSET_DATA, else a folder in the user's home.</summary>
+		public static string persistentDataPath
+		{
+			get
+			{
+				string path = Environment.GetEnvironmentVariable("TRAINSET_DATA");
+				if (string.IsNullOrEmpty(path))
+					path = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".trainset");
+				Directory.CreateDirectory(path);
+				return path;
+			}
+		}
+		public static string identifier { get { return "com.ixrinix.trainset"; } }
+		public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
+		public static NetworkReachability internetReachability { get { return NetworkReachability.NotReachable; } }
+		public static bool runInBackground { get; set; }
+		public static int targetFrameRate { get; set; }
+		public static void OpenURL(string url) { Debug.Log("[OpenURL] " + url); }
+	}
+
+	public static class Screen
+	{
+		public static int width { get { return 1024; } }
+		public static int height { get { return 768; } }
+		public static int sleepTimeout { get; set; }
+	}
+
+	public static class SleepTimeout
+	{
+		public const int NeverSleep = -1;
+		public const int SystemSetting = -2;
+	}
+
+	/// <summary>PlayerPrefs kept in a file (prefs.txt) in the saved data folder.</summary>
+	public static class PlayerPrefs
+	{
+		static Dictionary<string, string> values;
+		static string FilePath { get { return System.IO.Path.Combine(Application.persistentDataPath, "prefs.txt"); } }
+
+		static Dictionary<string, string> Values
+		{
+			get
+			{
+				if (values == null)
+				{
+					values = new Dictionary<string, string>();
+					if (File.Exists(FilePath))
+						foreach (string line in File.ReadAllLines(FilePath))
+						{
+							int i = line.IndexOf('=');
+							if (i > 0) values[Uri.UnescapeDataString(line.Substring(0, i))] = Uri.UnescapeDataString(line.Substring(i + 1));
+						}
+				}
+				return values;
+			}
+		}
+
+		internal static void Forget() { values = null; }
+		public static bool HasKey(string key) { return Values.ContainsKey(key); }
+		public static int GetInt(string key) { return GetInt(key, 0); }
+		public static int GetInt(string key, int defaultValue) { string v; return Values.TryGetValue(key, out v) ? int.Parse(v) : defaultValue; }
+		public static float GetFloat(string key, float defaultValue)
+		{
+			string v; return Values.TryGetValue(key, out v) ? float.Parse(v, System.Globalization.CultureInfo.InvariantCulture) : defaultValue;
+		}
+		public static string GetString(string key, string defaultValue) { string v; return Values.TryGetValue(key, out v) ? v : defaultValue; }
+		public static void SetInt(string key, int value) { Values[key] = value.ToString(); }
+		public static void SetFloat(string key, float value) { Values[key] = value.ToString(System.Globalization.CultureInfo.InvariantCulture); }
+		public static void SetString(string key, string value) { Values[key] = value; }
+		public static void DeleteKey(string key) { Values.Remove(key); }
+		public static void Save()
+		{
+			File.WriteAllLines(FilePath, Values.Select(kv => Uri.EscapeDataString(kv.Key) + "=" + Uri.EscapeDataString(kv.Value)));
+		}
+	}
+
+	public enum KeyCode { None = 0, Backspace = 8, Return = 13, Escape = 27, Space = 32, C = 99 }
+
+	/// <summary>Keys pressed this frame and typed characters, fed by the host.</summary>
+	public static class Input
+	{
+		static readonly HashSet<KeyCode> down = new HashSet<KeyCode>();
+		static int frame = -1;
+		static string typed = "";
+		internal static void Reset() { down.Clear(); typed = ""; }
+		public static void PressKey(KeyCode key) { Sync(); down.Add(key); }
+		static void Sync() { if (frame != Engine.FrameCount) { down.Clear(); typed = ""; frame = Engine.FrameCount; } }
+		public static bool GetKeyDown(KeyCode key) { Sync(); return down.Contains(key); }
+		public static string inputString { get { Sync(); return typed; } }
+	}
+
+	public enum TouchScreenKeyboardType { Default = 0, NamePhonePad = 6 }
+
+	/// <summary>The on-screen keyboard: the host types text into the open one and closes it with done or cancel.</summary>
+	public class TouchScreenKeyboard
+	{
+		public static TouchScreenKeyboard Current { get; private set; }
+		public string text { get; set; }
+		public bool active { get; set; }
+		public bool done { get; private set; }
+		public bool wasCanceled { get; private set; }
+
+		public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType, bool autocorrection, bool multiline)
+		{
+			Current = new TouchScreenKeyboard { text = text, active = true };
+			return Current;
+		}
+		public void Finish(bool cancel) { done = true; wasCanceled = cancel; active = false; }
+	}
+
+	public static class GUIUtility
+	{
+		public static Vector2 GUIToScreenPoint(Vector2 guiPoint) { return guiPoint; }
+	}
+}
+
+namespace UnityEngine.SceneManagement
+{
+	public static class SceneManager
+	{
+		public static AsyncOperation LoadSceneAsync(string sceneName) { return Engine.RequestScene(sceneName); }
+	}
+}

@@ -1,0 +1,33 @@
+// What every test starts from: a data folder of its own, the program started in its first scene,
+// and typed commands as a person would give them.
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public abstract class GameTest : IDisposable
+{
+	protected readonly string dataPath;
+
+	protected GameTest()
+	{
+		dataPath = Path.Combine(Path.GetTempPath(), "trainset-test-" + Guid.NewGuid().ToString("N"));
+		Environment.SetEnvironmentVariable("TRAINSET_DATA", dataPath);
+		UserProfileManager.Reload();
+		Host.Start();
+	}
+
+	/// <summary>Runs typed commands, one a line.</summary>
+	protected void Type(params string[] lines)
+	{
+		foreach (string line in lines) Host.Execute(line);
+	}
+
+	public void Dispose()
+	{
+		Engine.Reset();
+		if (Directory.Exists(dataPath)) Directory.Delete(dataPath, true);
+	}
+}
