@@ -144,9 +144,10 @@ public static class Host
 			sb.Append("  ").Append(c.GetType().Name).Append("\n");
 			foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
 				sb.Append("    ").Append(f.Name).Append(" = ").Append(Show(f.GetValue(c))).Append("\n");
-			foreach (PropertyInfo pr in c.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly))
+			foreach (PropertyInfo pr in c.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
 			{
-				if (pr.GetIndexParameters().Length > 0 || !pr.CanRead) continue;
+				if (pr.GetIndexParameters().Length > 0 || !pr.CanRead || pr.DeclaringType.IsAssignableFrom(typeof(MonoBehaviour))
+					|| typeof(Component).IsAssignableFrom(pr.PropertyType)) continue;
 				object v;
 				try { v = pr.GetValue(c); } catch { continue; }
 				sb.Append("    ").Append(pr.Name).Append(" = ").Append(Show(v)).Append("\n");

@@ -1,6 +1,11 @@
-// The host's scenes: builds each scene's root objects as Unity would load them from the scene file,
-// wired with the fields the scripts read.
+// The host's scenes: builds each scene's root objects as Unity would load them from the scene file, wired with
+// the fields the scripts read. A button's calls set up in the scene are its onClick listeners here; an
+// animation event of an Animator controller is a listener on the Animator's parameter.
 using UnityEngine;
+using UnityEngine.Audio;
+using UnityEngine.EventSystems;
+using UnityEngine.Events;
+using UnityEngine.UI;
 
 public static class Scenes
 {
@@ -8,9 +13,173 @@ public static class Scenes
 	{
 		switch (name)
 		{
+			case "LevelMenu":
+				LevelMenu();
+				break;
 			default:
 				Debug.Log("[host] scene " + name + " has no objects yet");
 				break;
 		}
+	}
+
+	//---- helpers ----
+
+	public static GameObject Node(string name, Transform parent, Vector3 position = default(Vector3), bool rect = false)
+	{
+		GameObject go = new GameObject(name);
+		if (rect) go.AddComponent<RectTransform>();
+		if (parent != null) go.transform.SetParent(parent, false);
+		go.transform.localPosition = position;
+		return go;
+	}
+
+	public static GameObject UI(string name, Transform parent, float x = 0, float y = 0, float width = 100, float height = 50)
+	{
+		GameObject go = Node(name, parent, new Vector3(x, y, 0), true);
+		((RectTransform)go.transform).sizeDelta = new Vector2(width, height);
+		return go;
+	}
+
+	public static Button Button(string name, Transform parent, UnityAction onClick, float x = 0, float y = 0, bool active = true)
+	{
+		GameObject go = UI(name, parent, x, y);
+		go.AddComponent<Image>();
+		Button button = go.AddComponent<Button>();
+		if (onClick != null) button.onClick.AddListener(onClick);
+		go.SetActive(active);
+		return button;
+	}
+
+	static AudioManager Audio()
+	{
+		GameObject go = Node("AudioManager", null);
+		AudioManager audio = go.AddComponent<AudioManager>();
+		audio.masterMixer = Resources.Load<AudioMixer>("BC2_MasterMixer");
+		audio.music = Node("Music", go.transform).AddComponent<AudioSource>();
+		audio.music.loop = true;
+		audio.sfx = Node("SFX", go.transform).AddComponent<AudioSource>();
+		audio.musicSnapshot = audio.masterMixer.FindSnapshot("Music");
+		audio.noMusicSnapshot = audio.masterMixer.FindSnapshot("NoMusic");
+		return audio;
+	}
+
+	//---- "LevelMenu": the profiles, the profile editor and the saved worlds ----
+
+	static void LevelMenu()
+	{
+		GameObject cameraObject = Node("Main Camera", null, new Vector3(0, 1.2f, -12.33f));
+		cameraObject.tag = "MainCamera";
+		cameraObject.AddComponent<Camera>();
+		Animator cameraAnimator = cameraObject.AddComponent<Animator>();
+		cameraObject.AddComponent<LevelMenuCamera>();
+
+		Node("EventSystem", null).AddComponent<EventSystem>();
+		Audio();
+		Node("SceneLoader", null).AddComponent<SceneLoader>();
+
+		// A camera canvas: one canvas unit is a hundredth of a world unit.
+		GameObject canvas = UI("Canvas", null, 0, 0, Screen.width, Screen.height);
+		canvas.AddComponent<Canvas>();
+		canvas.transform.localScale = Vector3.one * 0.01f;
+		Transform c = canvas.transform;
+
+		TransitionController transition = Node("TransitionController", null).AddComponent<TransitionController>();
+		transition.cameraAnimator = cameraAnimator;
+		transition.logo = UI("Logo", c, 0, 300);
+
+		// Profile slots
+		GameObject profiles = UI("Profiles", c);
+		transition.profilesGroup = profiles;
+		for (int i = 0; i < 4; i++)
+		{
+			GameObject slotObject = UI("Slot" + i, profiles.transform, -375 + 250 * i, 0, 200, 250);
+			slotObject.AddComponent<Button>();
+			ProfileSlot slot = slotObject.AddComponent<ProfileSlot>();
+			slot.slotIndex = i;
+			slot.activeProfile = UI("Active", slotObject.transform);
+			Button("Edit", slot.activeProfile.transform, slot.EditProfile, 80, 110);
+			slot.emptyProfile = Button("Empty", slotObject.transform, null).gameObject;
+			slot.trashButton = Button("Trash", slotObject.transform, slot.DeleteProfile, -80, 110, false);
+			slot.deactivatedTrashButton = Button("TrashDisabled", slotObject.transform, null, -80, 110, false);
+		}
+
+		// Profile editor (it hides itself when it starts)
+		GameObject editorObject = UI("ProfileEditor", c);
+		transition.profileEditor = editorObject;
+		ProfileEditor editor = editorObject.AddComponent<ProfileEditor>();
+		AvatarPortrait.Create(editorObject.transform);
+		Button("HeadPrev", editorObject.transform, () => editor.StepHeads(-1), -200, 100);
+		Button("HeadNext", editorObject.transform, () => editor.StepHeads(1), 200, 100);
+		Button("FacePrev", editorObject.transform, () => editor.StepFaces(-1), -200, 0);
+		Button("FaceNext", editorObject.transform, () => editor.StepFaces(1), 200, 0);
+		Button("BodyPrev", editorObject.transform, () => editor.StepBodies(-1), -200, -100);
+		Button("BodyNext", editorObject.transform, () => editor.StepBodies(1), 200, -100);
+		Button("Name", editorObject.transform, editor.TypeUserName, 0, -150);
+		editor.doneButton = Button("Done", editorObject.transform, transition.OnProfileEditorDone, 300, -250);
+		editor.doneButton.gameObject.AddComponent<GoBackFromProfileMenu>();
+		editor.disabledTrashButton = Button("TrashDisabled", editorObject.transform, TransitionController.OpenDialogActivateDeleteButtonLevels, -300, -250);
+
+		// Delete profile dialogue: the script stays enabled, its panel opens and closes
+		GameObject deleteProfileObject = UI("DeleteProfileDialogue", c);
+		DeleteProfileDialogue deleteProfile = deleteProfileObject.AddComponent<DeleteProfileDialogue>();
+		GameObject deleteProfilePanel = UI("Panel", deleteProfileObject.transform);
+		deleteProfile.mGameObject = deleteProfilePanel;
+		deleteProfile.avatarPortrait = AvatarPortrait.Create(deleteProfilePanel.transform);
+		Button("Delete", deleteProfilePanel.transform, deleteProfile.DeleteProfile, -100, -200);
+		Button("Cancel", deleteProfilePanel.transform, () => deleteProfilePanel.SetActive(false), 100, -200);
+		deleteProfilePanel.SetActive(false);
+		editor.trashButton = Button("Trash", editorObject.transform, () => deleteProfilePanel.SetActive(true), -300, -250);
+
+		// Level select: the selected profile, the worlds, the way back to the profiles
+		GameObject levelSelect = UI("LevelSelect", c);
+		Animator overlayAnimator = levelSelect.AddComponent<Animator>();
+		transition.overlayGUIAnimator = overlayAnimator;
+		GoBackFromLevelSelect goBack = levelSelect.AddComponent<GoBackFromLevelSelect>();
+		overlayAnimator.ParameterChanged += (parameter, value) =>
+		{
+			if (parameter == "SavesGuiVisible")
+			{
+				if ((bool)value) goBack.AddListener(); else goBack.RemoveListener();
+			}
+		};
+		GameObject selectedUser = UI("SelectedUser", levelSelect.transform, -400, 250);
+		transition.selectedUser = AvatarPortrait.Create(selectedUser.transform);
+		transition.selectedUser.isEditButton = true;
+		Button("Edit", selectedUser.transform, transition.StartProfileEditorFromLevelSelect, 80, 80);
+		Button("ProfileMenuButton", levelSelect.transform, () =>
+		{
+			overlayAnimator.SetBool("SavesGuiVisible", false);
+			LevelMenuCamera.PanToProfilesView();
+			transition.EndLevelSelect();
+			GameObject reset = new GameObject("ResetProfile");
+			reset.AddComponent<ResetCurrentProfileOnBackButtonPress>();
+			Object.Destroy(reset, 0.5f);
+		}, -450, 330);
+		GameObject levels = UI("Levels", levelSelect.transform, 0, -50, 250, 300);
+		SavedLevelsMenu savedLevels = levels.AddComponent<SavedLevelsMenu>();
+		savedLevels.scrollLeftButton = Button("ScrollLeft", levelSelect.transform, savedLevels.ScrollLeft, -400, -50);
+		savedLevels.scrollRightButton = Button("ScrollRight", levelSelect.transform, savedLevels.ScrollRight, 400, -50);
+
+		// Dialogues of the worlds
+		GameObject deleteWorldObject = UI("DeleteWorldDialogue", c);
+		DeleteWorldDialogue deleteWorld = deleteWorldObject.AddComponent<DeleteWorldDialogue>();
+		deleteWorld.worldIcon = UI("WorldIcon", deleteWorldObject.transform).AddComponent<RawImage>();
+		Button("Delete", deleteWorldObject.transform, deleteWorld.DestroyWorld, -100, -200);
+		Button("Cancel", deleteWorldObject.transform, deleteWorld.Close, 100, -200);
+		deleteWorldObject.SetActive(false);
+		transition.deleteWorldDialogue = deleteWorld;
+
+		GameObject activateDelete = UI("ActivateDeleteButtonsDialog", c);
+		Button("Close", activateDelete.transform, () => activateDelete.SetActive(false));
+		activateDelete.SetActive(false);
+		transition.dialogActivateDeleteButtonLevels = activateDelete;
+
+		// Settings: the parents' switch for the delete buttons
+		GameObject settings = UI("Settings", c, 450, 330);
+		Settings settingsScript = settings.AddComponent<Settings>();
+		Button("SettingsButton", settings.transform, settingsScript.PressedSettingsButton);
+		Toggle deleteToggle = UI("DeleteButtonsToggle", settings.transform, 0, -60).AddComponent<Toggle>();
+		deleteToggle.isOn = IxrinixSettingsWindow.AreDeleteButtonsEnabled();
+		deleteToggle.onValueChanged.AddListener(IxrinixSettingsWindow.SetDeleteButtonsEnabled);
 	}
 }

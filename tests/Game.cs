@@ -19,6 +19,13 @@ public abstract class GameTest : IDisposable
 		Host.Start();
 	}
 
+	/// <summary>Quits and starts the program again: only what was saved is left.</summary>
+	protected void Restart()
+	{
+		UserProfileManager.Reload();
+		Host.Start();
+	}
+
 	/// <summary>Runs typed commands, one a line.</summary>
 	protected void Type(params string[] lines)
 	{

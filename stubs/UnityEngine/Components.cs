@@ -15,19 +15,22 @@ namespace UnityEngine
 		public float speed { get; set; }
 		public bool isInitialized { get { return go != null && go.activeInHierarchy; } }
 		public string CurrentState { get; private set; }
+		/// <summary>Called when a parameter is set: the host hangs a controller's animation events on it.</summary>
+		public event Action<string, object> ParameterChanged;
 		public Animator() { speed = 1; }
+		void Set(string name, object value) { parameters[name] = value; if (ParameterChanged != null) ParameterChanged(name, value); }
 
 		public static int StringToHash(string name) { int h = name.GetHashCode(); hashes[h] = name; return h; }
 		static string Name(int id) { string n; return hashes.TryGetValue(id, out n) ? n : id.ToString(); }
-		public void SetBool(string name, bool value) { parameters[name] = value; }
+		public void SetBool(string name, bool value) { Set(name, value); }
 		public void SetBool(int id, bool value) { SetBool(Name(id), value); }
 		public bool GetBool(string name) { object v; return parameters.TryGetValue(name, out v) && v is bool && (bool)v; }
-		public void SetFloat(int id, float value) { parameters[Name(id)] = value; }
-		public void SetFloat(string name, float value) { parameters[name] = value; }
-		public void SetTrigger(string name) { parameters[name] = "trigger"; }
+		public void SetFloat(int id, float value) { Set(Name(id), value); }
+		public void SetFloat(string name, float value) { Set(name, value); }
+		public void SetTrigger(string name) { Set(name, "trigger"); }
 		public void SetTrigger(int id) { SetTrigger(Name(id)); }
 		public void Play(string stateName) { CurrentState = stateName; }
-		public override string ToString() { return string.Join(", ", parameters.Select(kv => kv.Key + "=" + kv.Value)); }
+		public string Parameters { get { return string.Join(", ", parameters.Select(kv => kv.Key + "=" + kv.Value)); } }
 	}
 
 	public class AudioListener : Behaviour { }

@@ -20,6 +20,7 @@ namespace UnityEngine
 		static float fixedAccumulator;
 		static string pendingScene;
 		static AsyncOperation pendingOperation;
+		internal static bool loading;
 
 		/// <summary>Where Debug.Log and the stand-in's prints go.</summary>
 		public static Action<string> Output = Console.WriteLine;
@@ -33,6 +34,7 @@ namespace UnityEngine
 		/// <summary>Forgets every object and timer: a fresh start of the player (tests use it).</summary>
 		public static void Reset()
 		{
+			foreach (GameObject r in roots.ToList()) DestroyNow(r);
 			roots.Clear(); persistent.Clear(); coroutines.Clear(); timed.Clear(); destroyQueue.Clear();
 			pendingScene = null; pendingOperation = null; ActiveScene = null; fixedAccumulator = 0;
 			Time.Reset(); Input.Reset(); Resources.ClearCache(); PlayerPrefs.Forget(); EventSystems.EventSystem.current = null;
@@ -62,17 +64,21 @@ namespace UnityEngine
 		}
 
 		/// <summary>Finds a scene object by its path of names from a root ("Canvas/Panel/Button").</summary>
+		/// A name may end in #n for the n-th (from 0) of several objects of that name.
 		public static GameObject FindPath(string path)
 		{
-			string[] parts = path.Trim('/').Split(new[] { '/' }, 2);
-			foreach (GameObject r in roots.ToList())
-				if (r.name == parts[0] && !r.destroyed)
-				{
-					if (parts.Length == 1) return r;
-					Transform t = r.tr.Find(parts[1]);
-					if (t != null) return t.gameObject;
-				}
-			return null;
+			IEnumerable<Transform> level = roots.Where(r => !r.destroyed).Select(r => r.tr).ToList();
+			Transform found = null;
+			foreach (string part in path.Trim('/').Split('/'))
+			{
+				int hash = part.LastIndexOf('#'), index = 0;
+				string name = part;
+				if (hash > 0 && int.TryParse(part.Substring(hash + 1), out index)) name = part.Substring(0, hash);
+				found = level.Where(t => t.name == name).Skip(index).FirstOrDefault();
+				if (found == null) return null;
+				level = found.children;
+			}
+			return found == null ? null : found.gameObject;
 		}
 
 		public static string PathOf(GameObject go)
@@ -123,13 +129,14 @@ namespace UnityEngine
 		internal static void Awaken(Component c)
 		{
 			MonoBehaviour mb = c as MonoBehaviour;
-			if (mb == null || mb.destroyed) return;
+			if (mb == null || mb.destroyed || loading) return;
 			if (!mb.awoken) { mb.awoken = true; Call(mb, "Awake", null); }
 			if (mb.enabled && !mb.destroyed && mb.go.activeInHierarchy) Call(mb, "OnEnable", null);
 		}
 
 		internal static void Activate(GameObject go)
 		{
+			if (loading) return;
 			foreach (GameObject g in Walk(go).Where(g => g.activeInHierarchy).ToList())
 				foreach (Component c in g.components.ToList()) Awaken(c);
 		}
@@ -327,7 +334,12 @@ namespace UnityEngine
 				if (!persistent.Contains(r)) DestroyNow(r);
 			ActiveScene = name;
 			Print("[scene] " + name);
-			if (SceneBuilder != null) SceneBuilder(name);
+			// Like Unity loading a scene file: every object exists before the first Awake.
+			loading = true;
+			try { if (SceneBuilder != null) SceneBuilder(name); }
+			finally { loading = false; }
+			foreach (GameObject r in roots.ToList())
+				if (!persistent.Contains(r) && r.activeInHierarchy) Activate(r);
 		}
 
 		static void LoadPendingScene()

@@ -116,7 +116,7 @@ public class ProfileEditor : MonoBehaviour
 		IxrinixAnalytics.PressedProfileNameButton();
 		StopTypeRoutine();
 		//always open onscreen keyboard
-		StartCoroutine(TouchScreenTypeRoutine());		
+		typeRoutine = StartCoroutine(TouchScreenTypeRoutine());		
 	}
 	
 	private void StopTypeRoutine() 

@@ -147,6 +147,7 @@ public class LevelIcon : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDra
 
 	public void SetPlayButtonInteractability(bool isInteractable)
 	{
+		playButton.interactable = isInteractable;
 	}
 
 	public void LoadOrUnloadScreenshot()
