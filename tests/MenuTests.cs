@@ -28,6 +28,17 @@ public class MenuTests : GameTest
 		Type("tap Canvas/Profiles/Slot" + slot + "/Empty", "tap " + Editor + "Name", "type " + name, "done", "tap " + Editor + "Done", "wait 1");
 	}
 
+	// A profile in slot 0 that has saved a new world, after a restart.
+	void ProfileWithNewWorld()
+	{
+		CreateProfile(0, "Anna");
+		UserProfile anna = UserProfileManager.ActiveProfile;
+		anna.selectedLevelIndex = anna.levels.Count;
+		anna.OnWillSaveSelectedLevel();
+		UserProfileManager.SaveUserProfile(anna);
+		Restart();
+	}
+
 	LevelIcon[] Icons()
 	{
 		return Engine.FindPath("Canvas/LevelSelect/Levels").GetComponentsInChildren<LevelIcon>();
@@ -78,12 +89,7 @@ public class MenuTests : GameTest
 	[Fact]
 	public void M4_PickedProfileLaysOutTheTutorialItsWorldsAndTheCreateIcon()
 	{
-		CreateProfile(0, "Anna");
-		UserProfile anna = UserProfileManager.ActiveProfile;
-		anna.selectedLevelIndex = anna.levels.Count;
-		anna.OnWillSaveSelectedLevel();
-		UserProfileManager.SaveUserProfile(anna);
-		Restart();
+		ProfileWithNewWorld();
 
 		Type("tap Canvas/Profiles/Slot0", "wait 1");
 		LevelIcon[] icons = Icons();
@@ -151,12 +157,7 @@ public class MenuTests : GameTest
 	[Fact]
 	public void M7_DeleteButtonsFollowTheSettingsToggle()
 	{
-		CreateProfile(0, "Anna");
-		UserProfile anna = UserProfileManager.ActiveProfile;
-		anna.selectedLevelIndex = anna.levels.Count;
-		anna.OnWillSaveSelectedLevel();
-		UserProfileManager.SaveUserProfile(anna);
-		Restart();
+		ProfileWithNewWorld();
 		Type("tap Canvas/Profiles/Slot0", "wait 1");
 		string icon = Levels + "SavedWorld(Clone)#1/Group/";
 		Assert.False(Active(icon + "Trash"));
