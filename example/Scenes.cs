@@ -16,6 +16,9 @@ public static class Scenes
 			case "LevelMenu":
 				LevelMenu();
 				break;
+			case "BuildScene":
+				BuildScene();
+				break;
 			default:
 				Debug.Log("[host] scene " + name + " has no objects yet");
 				break;
@@ -181,5 +184,112 @@ public static class Scenes
 		Toggle deleteToggle = UI("DeleteButtonsToggle", settings.transform, 0, -60).AddComponent<Toggle>();
 		deleteToggle.isOn = IxrinixSettingsWindow.AreDeleteButtonsEnabled();
 		deleteToggle.onValueChanged.AddListener(IxrinixSettingsWindow.SetDeleteButtonsEnabled);
+	}
+
+	//---- "BuildScene": a world in build mode, play mode and the train garage ----
+
+	static Camera SceneCamera(string name, Vector3 position, Vector3 euler, bool orthographic, float size)
+	{
+		GameObject go = Node(name, null, position);
+		go.transform.eulerAngles = euler;
+		go.tag = "MainCamera";
+		Camera camera = go.AddComponent<Camera>();
+		camera.orthographic = orthographic;
+		camera.orthographicSize = size;
+		return camera;
+	}
+
+	static void BuildScene()
+	{
+		// The build camera first: it is the main camera while the scene starts.
+		Camera buildCamera = SceneCamera("BuildCamera", new Vector3(0, 100, 0), new Vector3(90, 0, 0), true, 10);
+		buildCamera.gameObject.AddComponent<BuildModeCameraMover>();
+		buildCamera.gameObject.AddComponent<PhysicsRaycaster>();
+		Camera playCamera = SceneCamera("PlayCamera", new Vector3(0, 25, -25), new Vector3(45, 0, 0), false, 5);
+		playCamera.gameObject.AddComponent<PlayModeRaycaster>();
+		Camera trainStallCamera = SceneCamera("TrainStallCamera", new Vector3(0, 1100, 0), new Vector3(90, 0, 0), true, 5);
+
+		GameObject managers = Node("Managers", null);
+		CameraManager cameraManager = managers.AddComponent<CameraManager>();
+		cameraManager.playCamera = playCamera;
+		cameraManager.buildCamera = buildCamera;
+		cameraManager.trainStallCamera = trainStallCamera;
+
+		Node("EventSystem", null).AddComponent<EventSystem>();
+		Audio();
+		Node("DefaultAudio", null).AddComponent<DefaultAudio>();
+		Node("SceneLoader", null).AddComponent<SceneLoader>();
+		Node("SnapPointManager", null).AddComponent<SnapPointManager>();
+		Node("WaterSnapPointManager", null).AddComponent<WaterSnapPointManager>();
+		Node("FogHandler", null).AddComponent<FogHandler>();
+		GameObject listener = Node("AudioListener", null);
+		listener.AddComponent<AudioListenerReference>().audioListener = listener.AddComponent<AudioListener>();
+		GameObject light = Node("DirectionalLight", null);
+		light.transform.eulerAngles = new Vector3(50, -30, 0);
+		light.AddComponent<Light>();
+		DirectionalLightLogic lightLogic = light.AddComponent<DirectionalLightLogic>();
+		lightLogic.trainGarageLightDirection = Node("TrainGarageLightDirection", light.transform).transform;
+		lightLogic.trainGarageLightDirection.eulerAngles = new Vector3(90, 0, 0);
+
+		// The world: its ground and the groups the parts live in
+		GameObject world = Node("World", null);
+		WorldGrid grid = world.AddComponent<WorldGrid>();
+		grid.groundTileSize = 10;
+		grid.gridSize = 1;
+		grid.worldSize = 40;
+		grid.CreateGroundTiles(Resources.Load<GameObject>("Ground/GroundTile"), Node("Ground", world.transform).transform);
+		GameController controller = managers.AddComponent<GameController>();
+		controller.partsGroup = Node("Parts", world.transform).transform;
+		controller.vehiclesGroup = Node("Vehicles", world.transform).transform;
+
+		GameObject screenshotCamera = Node("ScreenshotCamera", Node("WorldScreenshot", null).transform, new Vector3(0, 30, -30));
+		screenshotCamera.transform.eulerAngles = new Vector3(45, 0, 0);
+		screenshotCamera.AddComponent<Camera>();
+		screenshotCamera.transform.parent.gameObject.AddComponent<WorldScreenshot>().screenshotCameraObj = screenshotCamera;
+
+		managers.AddComponent<TrainSetManager>();
+		managers.AddComponent<MissionManager>();
+		managers.AddComponent<JoyManager>();
+		managers.AddComponent<SaveLoadManager>();
+
+		// The GUI
+		GameObject canvas = UI("GUI", null, 0, 0, Screen.width, Screen.height);
+		GeneralGUI general = canvas.AddComponent<GeneralGUI>();
+		general.canvas = canvas.AddComponent<Canvas>();
+		Transform c = canvas.transform;
+		general.gameModeToggle = UI("GameModeToggle", c, 450, 330).AddComponent<Toggle>();
+		general.gameModeToggle.onValueChanged.AddListener(controller.OnToggledGameMode);
+		Button home = Button("HomeButton", c, null, -450, 330);
+		home.onClick.AddListener(home.gameObject.AddComponent<HomeButton>().GoHome);
+		controller.buildModePartsMenu = UI("BuildModePartsMenu", c, 412, 0, 200, Screen.height).AddComponent<BuildGUI>();
+		controller.trainStallPartsMenu = UI("TrainStallPartsMenu", c, 412, 0, 200, Screen.height).AddComponent<BuildGUI>();
+		controller.trainStallPartsMenu.shownInGameState = GameState.TrainGarageMode;
+		Button("TrainGarageButton", controller.buildModePartsMenu.transform, () => GameController.SwitchGameState(GameState.TrainGarageMode), 0, -330);
+		Button("BackFromTrainGarage", controller.trainStallPartsMenu.transform, () => GameController.SwitchGameState(GameState.BuildMode), 0, -330);
+		UI("TrainSetButton", c, -450, -330).AddComponent<TrainSetButton>();
+		UI("RotationButton", c).AddComponent<RotationButton>();
+
+		GameObject joy = UI("JoyMeter", c, 0, 330);
+		JoyMeter joyMeter = joy.AddComponent<JoyMeter>();
+		GameObject joyHud = UI("JoyMeterHUD", joy.transform);
+		joyMeter.joyMeterHUD = joyHud.AddComponent<HUD>();
+		joyMeter.meter = UI("Meter", joyHud.transform).AddComponent<Slider>();
+		joyMeter.levelText = UI("Level", joyHud.transform).AddComponent<Text>();
+		joyMeter.levelTextHighlight = UI("LevelHighlight", joyHud.transform).AddComponent<Text>();
+		joyMeter.joyParticles = Node("JoyParticles", joyHud.transform).AddComponent<ParticleSystem>();
+		joyMeter.levelParticles = Node("LevelParticles", joyHud.transform).AddComponent<ParticleSystem>();
+		joyMeter.starHitParticles = Node("StarHitParticles", joyHud.transform).AddComponent<ParticleSystem>();
+		joyMeter.joyTweenDuration = 1;
+
+		GameObject garageObject = Node("TrainGarage", null, new Vector3(0, 1000, 0));
+		TrainGarage garage = garageObject.AddComponent<TrainGarage>();
+		garage.setGroup = Node("SetGroup", garageObject.transform).transform;
+		garage.setGroup.gameObject.AddComponent<BoxCollider>().size = new Vector3(4, 1, 10);
+		Node("Track", garage.setGroup);
+		garage.garageUIGraphics = new[] { UI("GarageGraphics", c) };
+		garage.garageUIGraphics[0].SetActive(false);
+		garage.exitTrainButtonEnabled = Button("ExitTrainEnabled", garage.garageUIGraphics[0].transform, garage.OnEnabledExitTrainButtonClick, 0, -300);
+		garage.exitTrainButtonDisabled = Button("ExitTrainDisabled", garage.garageUIGraphics[0].transform, null, 0, -300);
+		garage.semaphore = Node("Semaphore", garageObject.transform).AddComponent<Animator>();
 	}
 }

@@ -32,9 +32,12 @@ public abstract class GameTest : IDisposable
 		foreach (string line in lines) Host.Execute(line);
 	}
 
+	// No script may have thrown while the test ran (the player loop logs and goes on, as Unity does).
 	public void Dispose()
 	{
+		string thrown = string.Join("\n", Engine.Exceptions);
 		Engine.Reset();
 		if (Directory.Exists(dataPath)) Directory.Delete(dataPath, true);
+		Assert.True(thrown.Length == 0, thrown);
 	}
 }

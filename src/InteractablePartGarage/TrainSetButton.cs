@@ -2,18 +2,32 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 
 /// <summary>
-/// The train garage's button holding the train set that waits to be sent out.
+/// The button holding a train set that was taken off the rails: the train garage fetches it from here.
 /// </summary>
 public class TrainSetButton : MonoBehaviour
 {
+	static TrainSetButton instance;
+
+	Part[] waitingTrainSet;
+
+	void Awake()
+	{
+		instance = this;
+	}
+
+	/// <summary>
+	/// Hands the waiting train set over (to the train garage); the button is empty afterwards.
+	/// </summary>
 	public static Part[] GetWaitingTrainSet()
 	{
-		throw new System.NotImplementedException("P4");
+		Part[] trainSet = instance.waitingTrainSet;
+		instance.waitingTrainSet = null;
+		return trainSet;
 	}
 
 	public static bool IsPartOfSet(Part part)
 	{
-		throw new System.NotImplementedException("P4");
+		return instance != null && instance.waitingTrainSet != null && System.Array.IndexOf(instance.waitingTrainSet, part) >= 0;
 	}
 
 	public static bool PointerIsOverButton(PointerEventData eventData)
@@ -28,6 +42,6 @@ public class TrainSetButton : MonoBehaviour
 
 	public static void Reset()
 	{
-		throw new System.NotImplementedException("P4");
+		instance.waitingTrainSet = null;
 	}
 }

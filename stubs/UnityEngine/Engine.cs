@@ -31,12 +31,22 @@ namespace UnityEngine
 
 		internal static void Print(string s) { if (Output != null) Output(s); }
 
+		/// <summary>The exceptions of scripts that the player loop caught, as Unity's console shows them.</summary>
+		public static readonly List<Exception> Exceptions = new List<Exception>();
+
+		internal static void LogException(Exception e)
+		{
+			Exceptions.Add(e);
+			string where = e.StackTrace == null ? "" : e.StackTrace.Split('\n')[0].Trim();
+			Print("Exception: " + e.GetType().Name + ": " + e.Message + " " + where);
+		}
+
 		/// <summary>Forgets every object and timer: a fresh start of the player (tests use it).</summary>
 		public static void Reset()
 		{
 			foreach (GameObject r in roots.ToList()) DestroyNow(r);
 			roots.Clear(); persistent.Clear(); coroutines.Clear(); timed.Clear(); destroyQueue.Clear();
-			pendingScene = null; pendingOperation = null; ActiveScene = null; fixedAccumulator = 0;
+			pendingScene = null; pendingOperation = null; ActiveScene = null; fixedAccumulator = 0; Exceptions.Clear();
 			Time.Reset(); Input.Reset(); Resources.ClearCache(); PlayerPrefs.Forget(); EventSystems.EventSystem.current = null;
 		}
 
@@ -118,8 +128,9 @@ namespace UnityEngine
 			}
 			catch (TargetInvocationException e)
 			{
-				System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
-				throw;
+				// As Unity does: the exception is logged and the player loop goes on.
+				LogException(e.InnerException);
+				return null;
 			}
 			IEnumerator routine = result as IEnumerator;
 			if (routine != null && (name == "Start" || name.StartsWith("On"))) StartCoroutine(mb, routine);
@@ -188,7 +199,7 @@ namespace UnityEngine
 			foreach (KeyValuePair<float, Action> t in timed.Where(t => t.Key <= Time.time).ToList())
 			{
 				timed.Remove(t);
-				t.Value();
+				try { t.Value(); } catch (Exception e) { LogException(e); }
 			}
 			Send("LateUpdate");
 			Resume(y => y is WaitForEndOfFrame);
@@ -229,7 +240,10 @@ namespace UnityEngine
 			{
 				if (Object.IsNull(co.owner) || !co.owner.go.activeInHierarchy) { co.stopped = true; break; }
 				IEnumerator top = co.stack.Peek();
-				if (!top.MoveNext()) { co.stack.Pop(); continue; }
+				bool more;
+				try { more = top.MoveNext(); }
+				catch (Exception e) { LogException(e); co.stopped = true; break; }
+				if (!more) { co.stack.Pop(); continue; }
 				object y = top.Current;
 				if (y is IEnumerator) { co.stack.Push((IEnumerator)y); continue; }
 				if (y is WaitForSeconds) ((WaitForSeconds)y).until = Time.time + ((WaitForSeconds)y).seconds;

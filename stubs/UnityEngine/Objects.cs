@@ -114,6 +114,7 @@ namespace UnityEngine
 				return tr;
 			}
 			Component c = (Component)Activator.CreateInstance(type, true);
+			Cloner.InitDefaults(c);
 			c.Attach(this);
 			components.Add(c);
 			if (activeInHierarchy) Engine.Awaken(c);

@@ -135,6 +135,7 @@ public class WonderIO
 
     public static void SaveText(string content, string fileName, string pathInLocalFolder = "")
     {
+        File.WriteAllText(BuildPath(fileName, pathInLocalFolder), content);
     }
 
     public static string LoadText(string fileName, string pathInLocalFolder = "")
@@ -143,6 +144,7 @@ public class WonderIO
 
         if (FileExists(fileName, pathInLocalFolder))
         {
+            text = File.ReadAllText(BuildPath(fileName, pathInLocalFolder));
         }
 
         return text;
