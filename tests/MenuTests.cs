@@ -61,6 +61,18 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
+	public void M1_SteppingTheAvatarWhileTypingEndsTheTyping()
+	{
+		Type("tap Canvas/Profiles/Slot0/Empty", "tap " + Editor + "Name", "type Ann");
+		Assert.False(Get<Button>(Editor + "Done").interactable);
+
+		Type("tap " + Editor + "BodyNext");
+		Assert.True(Get<Button>(Editor + "Done").interactable);
+		Assert.Null(ProfileEditor.Instance.typeRoutine);
+		Assert.Contains("EditName=False", Get<Animator>("Main Camera").Parameters);
+	}
+
+	[Fact]
 	public void M2_EditedProfileIsSavedAndItsSlotFollows()
 	{
 		CreateProfile(0, "Anna");
