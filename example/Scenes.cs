@@ -226,7 +226,6 @@ public static class Scenes
 		listener.AddComponent<AudioListenerReference>().audioListener = listener.AddComponent<AudioListener>();
 		GameObject light = Node("DirectionalLight", null);
 		light.transform.eulerAngles = new Vector3(50, -30, 0);
-		light.AddComponent<Light>();
 		DirectionalLightLogic lightLogic = light.AddComponent<DirectionalLightLogic>();
 		lightLogic.trainGarageLightDirection = Node("TrainGarageLightDirection", light.transform).transform;
 		lightLogic.trainGarageLightDirection.eulerAngles = new Vector3(90, 0, 0);

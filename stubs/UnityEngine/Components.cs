@@ -24,9 +24,7 @@ namespace UnityEngine
 		static string Name(int id) { string n; return hashes.TryGetValue(id, out n) ? n : id.ToString(); }
 		public void SetBool(string name, bool value) { Set(name, value); }
 		public void SetBool(int id, bool value) { SetBool(Name(id), value); }
-		public bool GetBool(string name) { object v; return parameters.TryGetValue(name, out v) && v is bool && (bool)v; }
 		public void SetFloat(int id, float value) { Set(Name(id), value); }
-		public void SetFloat(string name, float value) { Set(name, value); }
 		public void SetTrigger(string name) { Set(name, "trigger"); }
 		public void SetTrigger(int id) { SetTrigger(Name(id)); }
 		public void Play(string stateName) { CurrentState = stateName; }
@@ -41,11 +39,10 @@ namespace UnityEngine
 		public AudioClip clip { get; set; }
 		public bool loop { get; set; }
 		public float pitch { get; set; }
-		public float volume { get; set; }
 		public bool playOnAwake { get; set; }
 		public AudioMixerGroup outputAudioMixerGroup { get; set; }
 		public AudioClip LastPlayed { get; private set; }
-		public AudioSource() { pitch = 1; volume = 1; }
+		public AudioSource() { pitch = 1; }
 
 		public bool isPlaying { get { return loop && playingUntil >= 0 || Time.time < playingUntil; } }
 		public void Play() { LastPlayed = clip; playingUntil = clip == null ? -1 : Time.time + clip.length; }
@@ -83,7 +80,6 @@ namespace UnityEngine
 		public bool enabled { get; set; }
 		public Renderer() { enabled = true; }
 		public Material material { get { return mat ?? (mat = new Material { name = name }); } set { mat = value; } }
-		public Material sharedMaterial { get { return material; } set { mat = value; } }
 		public void GetPropertyBlock(MaterialPropertyBlock dest)
 		{
 			dest.colors.Clear();
@@ -97,8 +93,6 @@ namespace UnityEngine
 	}
 
 	public class MeshRenderer : Renderer { }
-	public class SpriteRenderer : Renderer { public Sprite sprite { get; set; } }
-	public class Light : Behaviour { public float intensity { get; set; } }
 
 	public class Canvas : Behaviour { }
 
@@ -135,7 +129,6 @@ namespace UnityEngine.Audio
 		public string CurrentSnapshot { get; internal set; }
 
 		public bool SetFloat(string name, float value) { values[name] = value; return true; }
-		public bool GetFloat(string name, out float value) { return values.TryGetValue(name, out value); }
 		public AudioMixerSnapshot FindSnapshot(string name)
 		{
 			AudioMixerSnapshot s;

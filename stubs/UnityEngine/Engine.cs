@@ -275,7 +275,6 @@ namespace UnityEngine
 		{
 			timed.Add(new KeyValuePair<float, Action>(Time.time + delay, () => { if (!Object.IsNull(mb)) Call(mb, method, null); }));
 		}
-		internal static void CancelInvoke(MonoBehaviour mb) { timed.Clear(); }
 		/// <summary>Runs an action after a delay in game time (the stand-in's own timers).</summary>
 		public static void After(float delay, Action action) { timed.Add(new KeyValuePair<float, Action>(Time.time + delay, action)); }
 
@@ -391,14 +390,13 @@ namespace UnityEngine
 		public static float smoothDeltaTime { get { return deltaTime; } }
 		public static float fixedDeltaTime { get; set; }
 		public static float time { get { return now; } }
-		public static float timeScale { get; set; }
-		internal static void Reset() { now = 0; deltaTime = 1f / 30f; fixedDeltaTime = 0.02f; timeScale = 1; }
+		internal static void Reset() { now = 0; deltaTime = 1f / 30f; fixedDeltaTime = 0.02f; }
 		internal static void Advance() { now += deltaTime; }
 		static Time() { Reset(); }
 	}
 
-	public enum RuntimePlatform { OSXEditor = 0, WindowsEditor = 7, Android = 11, LinuxPlayer = 13 }
-	public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
+	public enum RuntimePlatform { Android = 11, LinuxPlayer = 13 }
+	public enum NetworkReachability { NotReachable = 0 }
 
 	public static class Application
 	{
@@ -460,7 +458,6 @@ namespace UnityEngine
 		}
 
 		internal static void Forget() { values = null; }
-		public static bool HasKey(string key) { return Values.ContainsKey(key); }
 		public static int GetInt(string key) { return GetInt(key, 0); }
 		public static int GetInt(string key, int defaultValue) { string v; return Values.TryGetValue(key, out v) ? int.Parse(v) : defaultValue; }
 		public static float GetFloat(string key, float defaultValue)
@@ -469,16 +466,14 @@ namespace UnityEngine
 		}
 		public static string GetString(string key, string defaultValue) { string v; return Values.TryGetValue(key, out v) ? v : defaultValue; }
 		public static void SetInt(string key, int value) { Values[key] = value.ToString(); }
-		public static void SetFloat(string key, float value) { Values[key] = value.ToString(System.Globalization.CultureInfo.InvariantCulture); }
 		public static void SetString(string key, string value) { Values[key] = value; }
-		public static void DeleteKey(string key) { Values.Remove(key); }
 		public static void Save()
 		{
 			File.WriteAllLines(FilePath, Values.Select(kv => Uri.EscapeDataString(kv.Key) + "=" + Uri.EscapeDataString(kv.Value)));
 		}
 	}
 
-	public enum KeyCode { None = 0, Backspace = 8, Return = 13, Escape = 27, Space = 32, C = 99 }
+	public enum KeyCode { Backspace = 8, Return = 13, Escape = 27, C = 99 }
 
 	/// <summary>Keys pressed this frame and typed characters, fed by the host.</summary>
 	public static class Input
@@ -493,7 +488,7 @@ namespace UnityEngine
 		public static string inputString { get { Sync(); return typed; } }
 	}
 
-	public enum TouchScreenKeyboardType { Default = 0, NamePhonePad = 6 }
+	public enum TouchScreenKeyboardType { NamePhonePad = 6 }
 
 	/// <summary>The on-screen keyboard: the host types text into the open one and closes it with done or cancel.</summary>
 	public class TouchScreenKeyboard

@@ -43,14 +43,6 @@ namespace UnityEngine
 		protected override Bounds LocalBounds { get { return new Bounds(center, size); } }
 	}
 
-	public class SphereCollider : Collider
-	{
-		public Vector3 center { get; set; }
-		public float radius { get; set; }
-		public SphereCollider() { radius = 0.5f; }
-		protected override Bounds LocalBounds { get { return new Bounds(center, Vector3.one * radius * 2); } }
-	}
-
 	public class WheelCollider : Collider
 	{
 		public float brakeTorque { get; set; }
@@ -64,35 +56,30 @@ namespace UnityEngine
 		}
 	}
 
-	public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
+	public enum ForceMode { Impulse = 1 }
 
 	public class Rigidbody : Component
 	{
 		public bool isKinematic { get; set; }
 		public Vector3 velocity { get; set; }
 		public Vector3 centerOfMass { get; set; }
-		public float mass { get; set; }
-		public Rigidbody() { mass = 1; }
-		public void AddForce(Vector3 force, ForceMode mode) { velocity += mode == ForceMode.Impulse || mode == ForceMode.VelocityChange ? force / (mode == ForceMode.Impulse ? mass : 1) : force * Time.fixedDeltaTime / mass; }
+		public void AddForce(Vector3 force, ForceMode mode) { velocity += force; }
 	}
 
 	public class Collision
 	{
 		public Collider collider { get; internal set; }
-		public GameObject gameObject { get { return collider.gameObject; } }
 	}
 
 	public struct JointMotor
 	{
 		public float targetVelocity { get; set; }
-		public float force { get; set; }
 	}
 
 	public class Joint : Component { }
 	public class HingeJoint : Joint
 	{
 		public JointMotor motor { get; set; }
-		public bool useMotor { get; set; }
 	}
 
 	public struct RaycastHit
@@ -101,7 +88,6 @@ namespace UnityEngine
 		public float distance { get; set; }
 		public Vector3 normal { get; set; }
 		public Vector3 point { get; set; }
-		public Transform transform { get { return collider == null ? null : collider.transform; } }
 	}
 
 	public static class Physics
@@ -158,7 +144,6 @@ namespace UnityEngine
 		}
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { return Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, DefaultRaycastLayers); }
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo) { return Raycast(ray, out hitInfo, float.PositiveInfinity); }
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask) { return Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask); }
 
 		internal static void Forget(Component c)
 		{
@@ -216,7 +201,6 @@ namespace UnityEngine
 		public float aspect { get { return (float)Screen.width / Screen.height; } }
 		public RenderTexture targetTexture { get; set; }
 		public int cullingMask { get; set; }
-		public float depth { get; set; }
 
 		public Camera() { fieldOfView = 60; orthographicSize = 5; nearClipPlane = 0.3f; farClipPlane = 1000; cullingMask = -1; }
 

@@ -34,15 +34,12 @@ namespace UnityEngine.Events
 	public abstract class UnityEventBase
 	{
 		internal readonly List<PersistentCall> persistent = new List<PersistentCall>();
-		public int GetPersistentEventCount() { return persistent.Count; }
 	}
 
 	public class UnityEvent : UnityEventBase
 	{
 		readonly List<UnityAction> calls = new List<UnityAction>();
 		public void AddListener(UnityAction call) { calls.Add(call); }
-		public void RemoveListener(UnityAction call) { calls.Remove(call); }
-		public void RemoveAllListeners() { calls.Clear(); }
 		public void Invoke()
 		{
 			foreach (PersistentCall c in persistent.ToList()) c.Invoke(null);
@@ -54,7 +51,6 @@ namespace UnityEngine.Events
 	{
 		readonly List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
 		public void AddListener(UnityAction<T0> call) { calls.Add(call); }
-		public void RemoveListener(UnityAction<T0> call) { calls.Remove(call); }
 		public void Invoke(T0 arg)
 		{
 			foreach (PersistentCall c in persistent.ToList()) c.Invoke(arg);
@@ -78,10 +74,7 @@ namespace UnityEngine.EventSystems
 
 	public abstract class AbstractEventData
 	{
-		protected bool m_Used;
-		public virtual void Reset() { m_Used = false; }
-		public virtual void Use() { m_Used = true; }
-		public virtual bool used { get { return m_Used; } }
+		public virtual void Reset() { }
 	}
 
 	public class BaseEventData : AbstractEventData
@@ -263,7 +256,6 @@ namespace UnityEngine.UI
 	{
 		public Sprite sprite { get; set; }
 		public Sprite overrideSprite { get; set; }
-		public float fillAmount { get; set; }
 	}
 	public class RawImage : MaskableGraphic { public Texture texture { get; set; } }
 	public class Text : MaskableGraphic { public virtual string text { get; set; } }
