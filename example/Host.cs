@@ -86,6 +86,9 @@ public static class Host
 					Engine.Step();
 					Engine.Step();
 					break;
+				case "pause":
+					Engine.PauseAndResume();
+					break;
 				case "key":
 					Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true));
 					Engine.Step();
@@ -97,7 +100,7 @@ public static class Host
 					Console.Write(words.Length > 1 ? Describe(Engine.FindPath(line.Trim().Substring(4).Trim())) : SceneTree());
 					break;
 				default:
-					Console.WriteLine("commands: tap, drag, type, done, cancel, key, wait, show, quit");
+					Console.WriteLine("commands: tap, drag, type, done, cancel, key, pause, wait, show, quit");
 					break;
 			}
 		}

@@ -4,6 +4,7 @@
 //   drag <path | x y> <x y> [steps]  press, move to the point in steps, release
 //   type <text> | done | cancel      the on-screen keyboard
 //   key <Escape|Return|...>          a key for this frame (Escape is Android's back key)
+//   pause                            the app goes to the background and comes back
 //   wait <seconds>                   run frames
 //   show [path]                      the scene's objects, or one object with its components' fields
 //   quit

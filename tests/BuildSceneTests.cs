@@ -37,14 +37,19 @@ public class BuildSceneTests : GameTest
 	}
 
 	[Fact]
-	public void B2_GoingHomeSavesTheWorldItsPreviewAndTheProfile()
+	public void B2_PauseAndGoingHomeSaveTheWorldItsPreviewAndTheProfile()
 	{
 		OpenNewWorld();
-		Type("tap GUI/HomeButton", "wait 2");
+		Type("pause");
+		string world = UserProfileManager.ActiveProfile.GetSelectedLevelName();
+		Assert.True(WonderIO.FileExists(UserProfile.BuildPreviewFileName(world)));
+		Assert.Equal("BuildScene", Engine.ActiveScene);
 
+		PartCreator.Create("RailStraight", "Rails", Vector3.zero);
+		Type("tap GUI/HomeButton", "wait 2");
 		UserProfile saved = WonderIO.LoadObject<UserProfile>("Profile0.xml", "Profiles");
-		string world = saved.levels[1];
-		Assert.NotNull(WonderIO.LoadObject<LevelData>(world));
+		Assert.Equal(world, saved.levels[1]);
+		Assert.Single(WonderIO.LoadObject<LevelData>(world).partsGroupObjects);
 		Texture2D preview = WonderIO.LoadImage(UserProfile.BuildPreviewFileName(world));
 		Assert.Equal(1024, preview.width);
 		Assert.Equal(768, preview.height);

@@ -172,10 +172,19 @@ namespace UnityEngine
 			return list;
 		}
 
-		static void Send(string message)
+		static void Send(string message, object arg = null)
 		{
 			foreach (MonoBehaviour mb in LiveScripts())
-				if (!mb.destroyed && mb.enabled && mb.go.activeInHierarchy && Has(mb, message)) Call(mb, message, null);
+				if (!mb.destroyed && mb.enabled && mb.go.activeInHierarchy && Has(mb, message)) Call(mb, message, arg);
+		}
+
+		/// <summary>The app goes to the background and comes back: OnApplicationPause(true), then (false).</summary>
+		public static void PauseAndResume()
+		{
+			Send("OnApplicationPause", true);
+			Step();
+			Send("OnApplicationPause", false);
+			Step();
 		}
 
 		/// <summary>Runs one frame of the player loop with a fixed delta time.</summary>
