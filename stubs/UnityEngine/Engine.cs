@@ -77,9 +77,15 @@ namespace UnityEngine
 		/// A name may end in #n for the n-th (from 0) of several objects of that name.
 		public static GameObject FindPath(string path)
 		{
-			IEnumerable<Transform> level = roots.Where(r => !r.destroyed).Select(r => r.tr).ToList();
+			Transform found = FindPath(roots.Where(r => !r.destroyed).Select(r => r.tr).ToList(), path.Trim('/'));
+			return found == null ? null : found.gameObject;
+		}
+
+		/// <summary>Walks a path of names down from the given objects; "" is no step.</summary>
+		internal static Transform FindPath(IEnumerable<Transform> level, string path)
+		{
 			Transform found = null;
-			foreach (string part in path.Trim('/').Split('/'))
+			foreach (string part in path.Split('/'))
 			{
 				int hash = part.LastIndexOf('#'), index = 0;
 				string name = part;
@@ -88,7 +94,7 @@ namespace UnityEngine
 				if (found == null) return null;
 				level = found.children;
 			}
-			return found == null ? null : found.gameObject;
+			return found;
 		}
 
 		public static string PathOf(GameObject go)
@@ -199,19 +205,19 @@ namespace UnityEngine
 				fixedAccumulator -= Time.fixedDeltaTime;
 				Send("FixedUpdate");
 				Physics.Simulate();
-				Resume(y => y is WaitForFixedUpdate);
+				Resume(co => co.waiting is WaitForFixedUpdate);
 			}
 
 			Send("Update");
-			Resume(y => (y == null && resumeFrameCheck) || (y is WaitForSeconds && ((WaitForSeconds)y).until <= Time.time)
-				|| (y is AsyncOperation && ((AsyncOperation)y).isDone) || (y is Coroutine && ((Coroutine)y).done));
+			Resume(co => (co.waiting == null && co.frame < FrameCount) || (co.waiting is WaitForSeconds && ((WaitForSeconds)co.waiting).until <= Time.time)
+				|| (co.waiting is AsyncOperation && ((AsyncOperation)co.waiting).isDone) || (co.waiting is Coroutine && ((Coroutine)co.waiting).done));
 			foreach (KeyValuePair<float, Action> t in timed.Where(t => t.Key <= Time.time).ToList())
 			{
 				timed.Remove(t);
 				try { t.Value(); } catch (Exception e) { LogException(e); }
 			}
 			Send("LateUpdate");
-			Resume(y => y is WaitForEndOfFrame);
+			Resume(co => co.waiting is WaitForEndOfFrame);
 			FlushDestroyed();
 
 			if (pendingScene != null) LoadPendingScene();
@@ -264,15 +270,12 @@ namespace UnityEngine
 			coroutines.Remove(co);
 		}
 
-		static bool resumeFrameCheck;
-
-		static void Resume(Func<object, bool> ready)
+		static void Resume(Func<Coroutine, bool> ready)
 		{
 			foreach (Coroutine co in coroutines.ToList())
 			{
 				if (co.stopped || Object.IsNull(co.owner)) { coroutines.Remove(co); co.done = true; continue; }
-				resumeFrameCheck = co.frame < FrameCount;
-				if (co.waiting is Coroutine && ((Coroutine)co.waiting).done && ready(co.waiting) || !(co.waiting is Coroutine) && ready(co.waiting))
+				if (ready(co))
 				{
 					co.waiting = null;
 					Advance(co);
@@ -282,7 +285,7 @@ namespace UnityEngine
 
 		internal static void Invoke(MonoBehaviour mb, string method, float delay)
 		{
-			timed.Add(new KeyValuePair<float, Action>(Time.time + delay, () => { if (!Object.IsNull(mb)) Call(mb, method, null); }));
+			After(delay, () => { if (!Object.IsNull(mb)) Call(mb, method, null); });
 		}
 		/// <summary>Runs an action after a delay in game time (the stand-in's own timers).</summary>
 		public static void After(float delay, Action action) { timed.Add(new KeyValuePair<float, Action>(Time.time + delay, action)); }
