@@ -76,6 +76,22 @@ public static class Host
 					Pointer.Up();
 					Engine.Step();
 					break;
+				case "pinch":
+					// Two fingers on a line through a screen point, their distance going from one value to another.
+					Vector2 centre = new Vector2(F(words[1]), F(words[2]));
+					float fromDistance = F(words[3]), toDistance = F(words[4]);
+					int pinchSteps = words.Length > 5 ? int.Parse(words[5]) : 10;
+					for (int f = 0; f < 2; f++) Pointer.Down(centre + new Vector2((f * 2 - 1) * fromDistance / 2, 0), null, f);
+					Engine.Step();
+					for (int s = 1; s <= pinchSteps; s++)
+					{
+						float d = Mathf.Lerp(fromDistance, toDistance, (float)s / pinchSteps);
+						for (int f = 0; f < 2; f++) Pointer.Move(centre + new Vector2((f * 2 - 1) * d / 2, 0), f);
+						Engine.Step();
+					}
+					for (int f = 0; f < 2; f++) Pointer.Up(f);
+					Engine.Step();
+					break;
 				case "type":
 					Keyboard().text = line.Trim().Substring(4).Trim();
 					Engine.Step();
@@ -100,7 +116,7 @@ public static class Host
 					Console.Write(words.Length > 1 ? Describe(Engine.FindPath(line.Trim().Substring(4).Trim())) : SceneTree());
 					break;
 				default:
-					Console.WriteLine("commands: tap, drag, type, done, cancel, key, pause, wait, show, quit");
+					Console.WriteLine("commands: tap, drag, pinch, type, done, cancel, key, pause, wait, show, quit");
 					break;
 			}
 		}

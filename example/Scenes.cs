@@ -199,12 +199,23 @@ public static class Scenes
 		return camera;
 	}
 
+	static void MenuTab(BuildGUI menu, string category, int index)
+	{
+		MenuTab tab = UI(category, menu.transform, -60 + index * 60, 330, 60, 40).AddComponent<MenuTab>();
+		tab.gameObject.AddComponent<Image>();
+		tab.partCategory = category;
+	}
+
 	static void BuildScene()
 	{
 		// The build camera first: it is the main camera while the scene starts.
 		Camera buildCamera = SceneCamera("BuildCamera", new Vector3(0, 100, 0), new Vector3(90, 0, 0), true, 10);
 		buildCamera.gameObject.AddComponent<BuildModeCameraMover>();
 		buildCamera.gameObject.AddComponent<PhysicsRaycaster>();
+		// Under the ground, what no part covers: a touch there reaches the build camera (pan and pinch).
+		GameObject touchArea = Node("TouchArea", buildCamera.transform, new Vector3(0, 0, 101));
+		touchArea.layer = 2;
+		touchArea.AddComponent<BoxCollider>().size = new Vector3(1000, 1000, 0.1f);
 		Camera playCamera = SceneCamera("PlayCamera", new Vector3(0, 25, -25), new Vector3(45, 0, 0), false, 5);
 		playCamera.gameObject.AddComponent<PlayModeRaycaster>();
 		Camera trainStallCamera = SceneCamera("TrainStallCamera", new Vector3(0, 1100, 0), new Vector3(90, 0, 0), true, 5);
@@ -221,6 +232,15 @@ public static class Scenes
 		Node("SceneLoader", null).AddComponent<SceneLoader>();
 		Node("SnapPointManager", null).AddComponent<SnapPointManager>();
 		Node("WaterSnapPointManager", null).AddComponent<WaterSnapPointManager>();
+		Node("InvalidPositionMarker", null).AddComponent<InvalidPositionMarker>();
+		// Water graphics by the sides a tile joins (left, bottom, right, top); corners use the same graphics.
+		WaterGraphicsMapper waterGraphics = Node("WaterGraphicsMapper", null).AddComponent<WaterGraphicsMapper>();
+		for (int key = 0; key < 256; key++)
+		{
+			bool[] joins = WaterTileCondition.ConvertByteToBoolArray((byte)key);
+			waterGraphics.keys.Add((byte)key);
+			waterGraphics.prefabNames.Add("Water" + (joins[1] ? "L" : "") + (joins[3] ? "B" : "") + (joins[5] ? "R" : "") + (joins[7] ? "T" : ""));
+		}
 		Node("FogHandler", null).AddComponent<FogHandler>();
 		GameObject listener = Node("AudioListener", null);
 		listener.AddComponent<AudioListenerReference>().audioListener = listener.AddComponent<AudioListener>();
@@ -263,6 +283,12 @@ public static class Scenes
 		controller.buildModePartsMenu = UI("BuildModePartsMenu", c, 412, 0, 200, Screen.height).AddComponent<BuildGUI>();
 		controller.trainStallPartsMenu = UI("TrainStallPartsMenu", c, 412, 0, 200, Screen.height).AddComponent<BuildGUI>();
 		controller.trainStallPartsMenu.shownInGameState = GameState.TrainGarageMode;
+		MenuTab(controller.buildModePartsMenu, "Rails", 0);
+		MenuTab(controller.buildModePartsMenu, "Ground", 1);
+		MenuTab(controller.trainStallPartsMenu, "Vehicles", 0);
+		Button cheat = Button("ItemUnlockCheat", c, null, -450, 250);
+		UI("Text", cheat.transform).AddComponent<Text>();
+		cheat.gameObject.AddComponent<ItemUnlockCheatButton>();
 		Button("TrainGarageButton", controller.buildModePartsMenu.transform, () => GameController.SwitchGameState(GameState.TrainGarageMode), 0, -330);
 		Button("BackFromTrainGarage", controller.trainStallPartsMenu.transform, () => GameController.SwitchGameState(GameState.BuildMode), 0, -330);
 		UI("TrainSetButton", c, -450, -330).AddComponent<TrainSetButton>();

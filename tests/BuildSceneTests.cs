@@ -5,14 +5,6 @@ using Xunit;
 
 public class BuildSceneTests : GameTest
 {
-	// A new profile in slot 0 that opens a new world: the program in the build scene.
-	void OpenNewWorld()
-	{
-		Type("tap Canvas/Profiles/Slot0/Empty", "tap Canvas/ProfileEditor/Done", "wait 1",
-			"tap Canvas/LevelSelect/ScrollRight", "wait 1", "tap Canvas/LevelSelect/Levels/CreateWorld(Clone)/Group/Play", "wait 2");
-		Assert.Equal("BuildScene", Engine.ActiveScene);
-	}
-
 	[Fact]
 	public void B1_PartsSavedByAutoSaveComeBackWhereTheyWere()
 	{

@@ -32,6 +32,14 @@ public abstract class GameTest : IDisposable
 		foreach (string line in lines) Host.Execute(line);
 	}
 
+	/// <summary>A new profile in slot 0 that opens a new world: the program in the build scene.</summary>
+	protected void OpenNewWorld()
+	{
+		Type("tap Canvas/Profiles/Slot0/Empty", "tap Canvas/ProfileEditor/Done", "wait 1",
+			"tap Canvas/LevelSelect/ScrollRight", "wait 1", "tap Canvas/LevelSelect/Levels/CreateWorld(Clone)/Group/Play", "wait 2");
+		Assert.Equal("BuildScene", Engine.ActiveScene);
+	}
+
 	// No script may have thrown while the test ran (the player loop logs and goes on, as Unity does).
 	public void Dispose()
 	{

@@ -196,8 +196,9 @@ namespace UnityEngine
 		/// <summary>Runs one frame of the player loop with a fixed delta time.</summary>
 		public static void Step()
 		{
+			// A script destroyed in the frame it was made in never starts.
 			foreach (MonoBehaviour mb in LiveScripts())
-				if (!mb.started && mb.awoken && !mb.destroyed) { mb.started = true; Call(mb, "Start", null); }
+				if (!mb.started && mb.awoken && !mb.destroyed && !destroyQueue.Contains(mb)) { mb.started = true; Call(mb, "Start", null); }
 
 			fixedAccumulator += Time.deltaTime;
 			while (fixedAccumulator >= Time.fixedDeltaTime - 1e-6f)

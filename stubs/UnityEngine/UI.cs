@@ -172,12 +172,12 @@ namespace UnityEngine.EventSystems
 	}
 
 	/// <summary>
-	/// The stand-in's input module: one finger, pressed at a screen point (raycast through the scene's raycasters)
+	/// The stand-in's input module: fingers (pointer ids) pressed at a screen point (raycast through the scene's raycasters)
 	/// or on a named object (UI), moved in steps and released, with Unity's down/up/click/drag events.
 	/// </summary>
 	public static class Pointer
 	{
-		static PointerEventData data;
+		static readonly Dictionary<int, PointerEventData> fingers = new Dictionary<int, PointerEventData>();
 		public static float DragThreshold = 10;
 
 		public static GameObject RaycastAt(Vector2 position, out RaycastResult hit)
@@ -191,20 +191,22 @@ namespace UnityEngine.EventSystems
 			return hit.gameObject;
 		}
 
-		public static void Down(Vector2 position, GameObject target = null)
+		public static void Down(Vector2 position, GameObject target = null, int id = 0)
 		{
 			RaycastResult hit = new RaycastResult();
 			if (target == null) target = RaycastAt(position, out hit);
 			else hit = new RaycastResult { gameObject = target };
-			data = new PointerEventData(EventSystem.current) { position = position, pressPosition = position, pointerCurrentRaycast = hit, pointerPressRaycast = hit };
+			PointerEventData data = new PointerEventData(EventSystem.current) { pointerId = id, position = position, pressPosition = position, pointerCurrentRaycast = hit, pointerPressRaycast = hit };
+			fingers[id] = data;
 			GameObject press = ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerDownHandler);
 			data.pointerPress = press ?? ExecuteEvents.GetEventHandler<IPointerClickHandler>(target);
 			data.pointerDrag = ExecuteEvents.GetEventHandler<IDragHandler>(target);
 		}
 
-		public static void Move(Vector2 position)
+		public static void Move(Vector2 position, int id = 0)
 		{
-			if (data == null) return;
+			PointerEventData data;
+			if (!fingers.TryGetValue(id, out data)) return;
 			data.delta = position - data.position;
 			data.position = position;
 			RaycastResult hit;
@@ -219,11 +221,11 @@ namespace UnityEngine.EventSystems
 			if (data.dragging && data.pointerDrag != null) ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.dragHandler);
 		}
 
-		public static void Up()
+		public static void Up(int id = 0)
 		{
-			if (data == null) return;
-			PointerEventData d = data;
-			data = null;
+			PointerEventData d;
+			if (!fingers.TryGetValue(id, out d)) return;
+			fingers.Remove(id);
 			d.delta = Vector2.zero;
 			if (d.pointerPress != null) ExecuteEvents.Execute(d.pointerPress, d, ExecuteEvents.pointerUpHandler);
 			if (!d.dragging && d.pointerPress != null)
@@ -264,7 +266,9 @@ namespace UnityEngine.UI
 	{
 		bool isInteractable = true;
 		public bool interactable { get { return isInteractable; } set { isInteractable = value; } }
-		public Image image { get; set; }
+		Image img;
+		// The editor gives a new selectable the Image on its object as its graphic.
+		public Image image { get { return img ?? GetComponent<Image>(); } set { img = value; } }
 		public virtual void OnPointerDown(PointerEventData eventData) { }
 		public virtual void OnPointerUp(PointerEventData eventData) { }
 		public virtual void OnPointerEnter(PointerEventData eventData) { }

@@ -8,13 +8,28 @@ public class BuildGUI : MonoBehaviour
 {
 	public GameState shownInGameState = GameState.BuildMode;
 
+	private MenuTab[] tabs;
+
 	void Awake()
 	{
 		GameEventManager.onSwitchedGameStateEvent += HandleSwitchedGameStateEvent;
 	}
 
+	/// <summary>
+	/// Each tab lays out the buttons of its category; the first tab is shown.
+	/// </summary>
 	void Start()
 	{
+		tabs = GetComponentsInChildren<MenuTab>();
+		for (int i = 0; i < tabs.Length; i++)
+		{
+			tabs[i].owner = this;
+			tabs[i].LoadContent(tabs[i].GetComponent<RectTransform>());
+		}
+		if (tabs.Length > 0)
+		{
+			tabs[0].Select();
+		}
 		gameObject.SetActive(GameController.CurrentGameState == shownInGameState);
 	}
 
@@ -31,14 +46,23 @@ public class BuildGUI : MonoBehaviour
 		gameObject.SetActive(newState == shownInGameState);
 	}
 
+	/// <summary>
+	/// Tabs can be switched while no part is being moved.
+	/// </summary>
 	public bool AllowInput
 	{
-		get { throw new System.NotImplementedException("B4"); }
+		get { return GameController.InteractionLock.IsOpen; }
 	}
 
 	public void OnSwitchedTab(MenuTab tab)
 	{
-		throw new System.NotImplementedException("B4");
+		for (int i = 0; i < tabs.Length; i++)
+		{
+			if (tabs[i] != tab && tabs[i].Selected)
+			{
+				tabs[i].Deselect();
+			}
+		}
 	}
 
 	/// <summary>
@@ -57,8 +81,12 @@ public class BuildGUI : MonoBehaviour
 		return GameController.TrainStallPartsMenu.GetComponent<RectTransform>().sizeDelta.x;
 	}
 
+	/// <summary>
+	/// Whether the pointer is over the shown parts menu at the right of the screen, where dropped parts are thrown away.
+	/// </summary>
 	public static bool PointerIsOverTouchShield(PointerEventData eventData)
 	{
-		throw new System.NotImplementedException("B5");
+		float menuWidth = GameController.InTrainGarageMode ? GetTrainMenuPixelWidth() : GetMenuPixelWidth();
+		return eventData.position.x >= Screen.width - menuWidth;
 	}
 }

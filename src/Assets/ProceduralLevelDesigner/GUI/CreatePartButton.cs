@@ -1,12 +1,23 @@
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
 
 /// <summary>
 /// A button in the parts menu: dragging it out creates its part.
 /// </summary>
-public class CreatePartButton : MonoBehaviour
+public class CreatePartButton : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
 {
 	[HideInInspector]
 	public BuildGUI owner;
+
+	public Image icon;
+	public ItemCounter itemCounter;
+	public GameObject lockedSign;
+
+	private PartData partData;
+	private string partCategory;
+	private int amountLeft;
+	private Part createdPart;
 
 	public RectTransform rectTransform
 	{
@@ -15,16 +26,105 @@ public class CreatePartButton : MonoBehaviour
 
 	public string PartName
 	{
-		get { throw new System.NotImplementedException("B4"); }
+		get { return partData.partPrefabName; }
 	}
 
 	public static CreatePartButton CreateButton(string color, PartData partData, string partCategory, bool showSkinContent)
 	{
-		throw new System.NotImplementedException("B4");
+		GameObject buttonObject = (GameObject)Instantiate(Resources.Load("GUI/CreatePartButton"));
+		buttonObject.name = partData.partPrefabName;
+		CreatePartButton button = buttonObject.GetComponent<CreatePartButton>();
+		button.partData = partData;
+		button.partCategory = partCategory;
+		button.icon.sprite = partData.menuIcon;
+		button.amountLeft = partData.GetLevelModifiedAmount();
+		button.lockedSign.SetActive(!button.IsAvailable);
+		button.UpdateCounter();
+		GameEventManager.onDestroyedPartEvent += button.HandleDestroyedPartEvent;
+		return button;
 	}
 
+	void OnDestroy()
+	{
+		GameEventManager.onDestroyedPartEvent -= HandleDestroyedPartEvent;
+	}
+
+	private bool IsAvailable
+	{
+		get { return PartDatabase.Instance.IgnoreItemAmountAndAvailability || partData.IsUnlockedByUser(); }
+	}
+
+	private bool IsLimited
+	{
+		get { return !partData.amountIsUnlimited && !PartDatabase.Instance.IgnoreItemAmountAndAvailability; }
+	}
+
+	private void UpdateCounter()
+	{
+		itemCounter.SetCounter(IsLimited ? amountLeft : 0);
+	}
+
+	/// <summary>
+	/// A part of this button that leaves the world goes back into the menu.
+	/// </summary>
+	public void HandleDestroyedPartEvent(string partName)
+	{
+		if (partName == PartName || partName == PartName + "Flipped")
+		{
+			amountLeft++;
+			UpdateCounter();
+		}
+	}
+
+	public void OnBeginDrag(PointerEventData eventData)
+	{
+		if (!IsAvailable || (IsLimited && amountLeft <= 0) || !GameController.InteractionLock.IsOpen)
+		{
+			return;
+		}
+
+		// Made where the finger was: the drag step that follows moves it under the finger.
+		Vector3 position = Camera.main.ScreenToWorldPoint(eventData.position - eventData.delta);
+		position.y = 0;
+		createdPart = PartCreator.Create(PartName, partCategory, position);
+		amountLeft--;
+		UpdateCounter();
+		createdPart.PartMover.PickUp(eventData, true);
+	}
+
+	public void OnDrag(PointerEventData eventData)
+	{
+		if (createdPart != null)
+		{
+			createdPart.PartMover.OnDrag(eventData);
+		}
+	}
+
+	public void OnEndDrag(PointerEventData eventData)
+	{
+		if (createdPart != null)
+		{
+			createdPart.PartMover.OnEndDrag(eventData);
+			createdPart = null;
+		}
+	}
+
+	/// <summary>
+	/// The amount of a limited part that the user has left.
+	/// </summary>
 	public PartDataUserMod GetPartDataUserMod()
 	{
-		throw new System.NotImplementedException("B4");
+		if (partData.amountIsUnlimited)
+		{
+			return null;
+		}
+
+		PartDataUserMod userMod = new PartDataUserMod();
+		userMod.partPrefabName = PartName;
+		userMod.partCategoryName = partCategory;
+		userMod.amount = amountLeft;
+		userMod.isUnlocked = partData.IsUnlockedByUser();
+		userMod.isNew = partData.IsNew();
+		return userMod;
 	}
 }

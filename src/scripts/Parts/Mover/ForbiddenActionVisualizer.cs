@@ -1,22 +1,20 @@
-using UnityEngine;
-
 /// <summary>
-/// The sign shown on a picked up part that can't be dropped where it is.
+/// The sign shown on a picked up part that can't be dropped where it is: the InvalidPositionMarker.
 /// </summary>
-public class ForbiddenActionVisualizer : MonoBehaviour
+public static class ForbiddenActionVisualizer
 {
 	public static void Attach(Part part)
 	{
-		throw new System.NotImplementedException("B5");
+		InvalidPositionMarker.AttachToPart(part);
 	}
 
 	public static void Detach()
 	{
-		throw new System.NotImplementedException("B5");
+		InvalidPositionMarker.Detach();
 	}
 
 	public static void Show(bool show)
 	{
-		throw new System.NotImplementedException("B5");
+		InvalidPositionMarker.Show(show);
 	}
 }

@@ -5,13 +5,36 @@ using UnityEngine;
 /// </summary>
 public class RotationButton : MonoBehaviour
 {
+	private static RotationButton instance;
+
+	void Awake()
+	{
+		instance = this;
+		gameObject.SetActive(false);
+	}
+
+	void OnDestroy()
+	{
+		instance = null;
+	}
+
+	/// <summary>
+	/// Shows the button over the part, if it can be turned.
+	/// </summary>
 	public static void Show(Part part)
 	{
-		throw new System.NotImplementedException("B6");
+		if (instance != null && part != null && (part.CanRotate || part.CanFlip))
+		{
+			instance.transform.position = Camera.main.WorldToScreenPoint(part.Transform.position);
+			instance.gameObject.SetActive(true);
+		}
 	}
 
 	public static void HideImmediate()
 	{
-		throw new System.NotImplementedException("B6");
+		if (instance != null)
+		{
+			instance.gameObject.SetActive(false);
+		}
 	}
 }
