@@ -272,7 +272,8 @@ public static class Scenes
 		managers.AddComponent<SaveLoadManager>();
 
 		// The GUI
-		GameObject canvas = UI("GUI", null, 0, 0, Screen.width, Screen.height);
+		// A screen-space canvas: its objects stand at their screen points.
+		GameObject canvas = UI("GUI", null, Screen.width / 2f, Screen.height / 2f, Screen.width, Screen.height);
 		GeneralGUI general = canvas.AddComponent<GeneralGUI>();
 		general.canvas = canvas.AddComponent<Canvas>();
 		Transform c = canvas.transform;

@@ -53,6 +53,11 @@ public class TrainGarage : MonoBehaviour {
 	}
 
 	public void OnEnabledExitTrainButtonClick() {
+		GameController.SwitchGameState(GameState.BuildMode);
+		Part[] trainSet = GetCompletedTrainSet();
+		(trainSet[0].Vehicle as MotorizedVehicle).SaveFollowerInformation(trainSet);
+		TrainSetManager.RegisterTrainSet(trainSet);
+		TrainSetButton.TryReturnTrainSet(trainSet, false);
 	}
 
 	public void OnDisabledExitTrainButtonClick() {

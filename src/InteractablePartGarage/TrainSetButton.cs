@@ -32,12 +32,30 @@ public class TrainSetButton : MonoBehaviour
 
 	public static bool PointerIsOverButton(PointerEventData eventData)
 	{
-		throw new System.NotImplementedException("P4");
+		RectTransform rectTransform = instance.GetComponent<RectTransform>();
+		Vector2 offset = eventData.position - (Vector2)rectTransform.position;
+		return Mathf.Abs(offset.x) <= rectTransform.sizeDelta.x / 2 && Mathf.Abs(offset.y) <= rectTransform.sizeDelta.y / 2;
 	}
 
+	/// <summary>
+	/// Keeps the train set, shown small on the button, until it is dragged onto the rails or fetched by the garage.
+	/// The button holds one set at a time.
+	/// </summary>
 	public static bool TryReturnTrainSet(Part[] trainSet, bool animate)
 	{
-		throw new System.NotImplementedException("P4");
+		if (instance.waitingTrainSet != null || trainSet == null || trainSet.Length == 0)
+		{
+			return false;
+		}
+
+		instance.waitingTrainSet = trainSet;
+		Transform leader = trainSet[0].Transform;
+		Vector3 position = CameraManager.GetCameraMatchingGameState(GameState.BuildMode).ScreenToWorldPoint(instance.transform.position);
+		position.y = 1;
+		leader.parent = instance.transform;
+		leader.localScale = Vector3.one * 0.5f;
+		leader.position = position;
+		return true;
 	}
 
 	public static void Reset()

@@ -111,6 +111,7 @@ namespace UnityEngine
 				if ((layerMask & (1 << c.gameObject.layer)) == 0) continue;
 				float d;
 				Bounds b = c.bounds;
+				if (b.Contains(ray.origin)) continue; // as in Unity, a ray does not hit the collider it starts in
 				if (b.IntersectRay(ray, out d) && d <= maxDistance)
 				{
 					Vector3 p = ray.GetPoint(d);
