@@ -285,7 +285,8 @@ public static class Scenes
 		controller.trainStallPartsMenu = UI("TrainStallPartsMenu", c, 412, 0, 200, Screen.height).AddComponent<BuildGUI>();
 		controller.trainStallPartsMenu.shownInGameState = GameState.TrainGarageMode;
 		MenuTab(controller.buildModePartsMenu, "Rails", 0);
-		MenuTab(controller.buildModePartsMenu, "Ground", 1);
+		MenuTab(controller.buildModePartsMenu, "Roads", 1);
+		MenuTab(controller.buildModePartsMenu, "Ground", 2);
 		MenuTab(controller.trainStallPartsMenu, "Vehicles", 0);
 		Button cheat = Button("ItemUnlockCheat", c, null, -450, 250);
 		UI("Text", cheat.transform).AddComponent<Text>();
@@ -294,6 +295,17 @@ public static class Scenes
 		Button("BackFromTrainGarage", controller.trainStallPartsMenu.transform, () => GameController.SwitchGameState(GameState.BuildMode), 0, -330);
 		UI("TrainSetButton", c, -450, -330).AddComponent<TrainSetButton>();
 		UI("RotationButton", c).AddComponent<RotationButton>();
+
+		// The controls of the part the play camera views
+		GameObject vehicleHudObject = UI("VehicleHUD", c, 0, -300, 600, 100);
+		VehicleHUD vehicleHud = vehicleHudObject.AddComponent<VehicleHUD>();
+		vehicleHud.gasPedal = UI("Gas", vehicleHudObject.transform, 250, 0).AddComponent<Toggle>();
+		vehicleHud.reverseGear = UI("Reverse", vehicleHudObject.transform, 150, 0).AddComponent<Toggle>();
+		vehicleHud.steeringWheel = UI("Steering", vehicleHudObject.transform, -150, 0, 200, 50).AddComponent<Slider>();
+		vehicleHud.steeringWheel.minValue = -1;
+		Button("FirstPerson", vehicleHudObject.transform, () => CameraManager.PlayCameraMover.ToggleFirstAndThirdPersonView(), -300, 0);
+		vehicleHudObject.SetActive(false);
+		UI("StationHUD", c, 0, -300, 600, 100).AddComponent<StationHUD>().gameObject.SetActive(false);
 
 		GameObject joy = UI("JoyMeter", c, 0, 330);
 		JoyMeter joyMeter = joy.AddComponent<JoyMeter>();

@@ -151,7 +151,9 @@ namespace UnityEngine.EventSystems
 		{
 			if (target == null) return false;
 			List<Component> handlers = target.components.Where(Handles<T>).ToList();
-			foreach (Component c in handlers) functor((T)(object)c, eventData);
+			// As in Unity, a handler that throws is logged and the others still run.
+			foreach (Component c in handlers)
+				try { functor((T)(object)c, eventData); } catch (Exception e) { Engine.LogException(e); }
 			return handlers.Count > 0;
 		}
 
@@ -305,7 +307,13 @@ namespace UnityEngine.UI
 		public float maxValue { get; set; }
 		public virtual float value { get { return current; } set { current = Mathf.Clamp(value, minValue, maxValue); } }
 		public Slider() { maxValue = 1; }
-		public void OnDrag(PointerEventData eventData) { }
+		// Dragging along the slider's width sets its value (a screen-space canvas: positions are screen points).
+		public void OnDrag(PointerEventData eventData)
+		{
+			RectTransform rect = GetComponent<RectTransform>();
+			float left = rect.position.x - rect.sizeDelta.x / 2;
+			if (interactable) value = Mathf.Lerp(minValue, maxValue, (eventData.position.x - left) / rect.sizeDelta.x);
+		}
 		public void OnInitializePotentialDrag(PointerEventData eventData) { }
 	}
 }

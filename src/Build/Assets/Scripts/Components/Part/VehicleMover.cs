@@ -151,7 +151,7 @@ public class VehicleMover : PartMover
         {
             eventTarget = TrainSetManager.GetFirstInSetContaining(part);
             Part consumableCargo;
-            if (Mathf.Approximately((eventTarget.AI as PathingAI).CurrentSpeed, 0) && GameController.InPlayMode && part.IsCargoContainer
+            if (eventTarget.AI is PathingAI && Mathf.Approximately((eventTarget.AI as PathingAI).CurrentSpeed, 0) && GameController.InPlayMode && part.IsCargoContainer
                                          && part.CargoContainer.HasConsumableCargo(out consumableCargo))
             {
                 eventTarget = consumableCargo;
