@@ -37,8 +37,11 @@ public static class Host
 		target = Engine.FindPath(words[i]);
 		if (target == null) throw new ArgumentException("no object " + words[i]);
 		i++;
+		// An object of a screen-space canvas (unscaled) stands at its screen point; other UI is pressed in the screen's middle.
 		Camera cam = Camera.main;
-		return target.transform is RectTransform || cam == null ? new Vector2(Screen.width / 2f, Screen.height / 2f) : (Vector2)cam.WorldToScreenPoint(target.transform.position);
+		if (target.transform is RectTransform)
+			return target.transform.lossyScale.x == 1 ? (Vector2)target.transform.position : new Vector2(Screen.width / 2f, Screen.height / 2f);
+		return cam == null ? new Vector2(Screen.width / 2f, Screen.height / 2f) : (Vector2)cam.WorldToScreenPoint(target.transform.position);
 	}
 
 	/// <summary>Runs one command; false on quit.</summary>

@@ -287,6 +287,8 @@ public static class Scenes
 		MenuTab(controller.buildModePartsMenu, "Rails", 0);
 		MenuTab(controller.buildModePartsMenu, "Roads", 1);
 		MenuTab(controller.buildModePartsMenu, "Ground", 2);
+		MenuTab(controller.buildModePartsMenu, "Characters", 3);
+		MenuTab(controller.buildModePartsMenu, "Scenery", 4);
 		MenuTab(controller.trainStallPartsMenu, "Vehicles", 0);
 		Button cheat = Button("ItemUnlockCheat", c, null, -450, 250);
 		UI("Text", cheat.transform).AddComponent<Text>();
@@ -306,6 +308,14 @@ public static class Scenes
 		Button("FirstPerson", vehicleHudObject.transform, () => CameraManager.PlayCameraMover.ToggleFirstAndThirdPersonView(), -300, 0);
 		vehicleHudObject.SetActive(false);
 		UI("StationHUD", c, 0, -300, 600, 100).AddComponent<StationHUD>().gameObject.SetActive(false);
+		GameObject craneHudObject = UI("CraneHUD", c, 0, -300, 600, 100);
+		CraneHUD craneHud = craneHudObject.AddComponent<CraneHUD>();
+		craneHud.rotationSlider = UI("Rotation", craneHudObject.transform, -150, 0, 200, 50).AddComponent<Slider>();
+		craneHud.rotationSlider.minValue = -1;
+		craneHud.liftButton = Button("Lift", craneHudObject.transform, null, 50, 0);
+		craneHud.switchWagonButton = Button("SwitchWagon", craneHudObject.transform, null, 150, 0);
+		craneHud.goButton = Button("Go", craneHudObject.transform, null, 250, 0);
+		craneHudObject.SetActive(false);
 
 		GameObject joy = UI("JoyMeter", c, 0, 330);
 		JoyMeter joyMeter = joy.AddComponent<JoyMeter>();

@@ -17,8 +17,16 @@ namespace UnityEngine
 		public string CurrentState { get; private set; }
 		/// <summary>Called when a parameter is set: the host hangs a controller's animation events on it.</summary>
 		public event Action<string, object> ParameterChanged;
+		/// <summary>The animation events of the controller's clips: a clip started by a parameter or state calls a function of its object's scripts.</summary>
+		[Serializable] public class ClipEvent { public string start; public float time; public string function; }
+		public ClipEvent[] clipEvents = new ClipEvent[0];
 		public Animator() { speed = 1; }
-		void Set(string name, object value) { parameters[name] = value; if (ParameterChanged != null) ParameterChanged(name, value); }
+		void Set(string name, object value) { parameters[name] = value; if (ParameterChanged != null) ParameterChanged(name, value); StartClip(name); }
+		void StartClip(string name)
+		{
+			foreach (ClipEvent e in clipEvents.Where(e => e.start == name))
+				Engine.After(e.time, () => { if (!IsNull(this) && go.activeInHierarchy) go.SendMessage(e.function); });
+		}
 
 		public static int StringToHash(string name) { int h = name.GetHashCode(); hashes[h] = name; return h; }
 		static string Name(int id) { string n; return hashes.TryGetValue(id, out n) ? n : id.ToString(); }
@@ -27,7 +35,7 @@ namespace UnityEngine
 		public void SetFloat(int id, float value) { Set(Name(id), value); }
 		public void SetTrigger(string name) { Set(name, "trigger"); }
 		public void SetTrigger(int id) { SetTrigger(Name(id)); }
-		public void Play(string stateName) { CurrentState = stateName; }
+		public void Play(string stateName) { CurrentState = stateName; StartClip(stateName); }
 		public string Parameters { get { return string.Join(", ", parameters.Select(kv => kv.Key + "=" + kv.Value)); } }
 	}
 

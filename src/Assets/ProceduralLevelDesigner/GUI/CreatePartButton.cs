@@ -16,7 +16,7 @@ public class CreatePartButton : MonoBehaviour, IBeginDragHandler, IDragHandler, 
 
 	private PartData partData;
 	private string partCategory;
-	private int amountLeft;
+	private int used;
 	private Part createdPart;
 
 	public RectTransform rectTransform
@@ -37,11 +37,19 @@ public class CreatePartButton : MonoBehaviour, IBeginDragHandler, IDragHandler, 
 		button.partData = partData;
 		button.partCategory = partCategory;
 		button.icon.sprite = partData.menuIcon;
-		button.amountLeft = partData.GetLevelModifiedAmount();
-		button.lockedSign.SetActive(!button.IsAvailable);
-		button.UpdateCounter();
+		button.OnEnable();
 		GameEventManager.onDestroyedPartEvent += button.HandleDestroyedPartEvent;
 		return button;
+	}
+
+	// A part given as a reward shows as soon as the menu does.
+	void OnEnable()
+	{
+		if (partData != null)
+		{
+			lockedSign.SetActive(!IsAvailable);
+			UpdateCounter();
+		}
 	}
 
 	void OnDestroy()
@@ -59,9 +67,15 @@ public class CreatePartButton : MonoBehaviour, IBeginDragHandler, IDragHandler, 
 		get { return !partData.amountIsUnlimited && !PartDatabase.Instance.IgnoreItemAmountAndAvailability; }
 	}
 
+	// What the user and the level allow, less what was taken out of the menu since the world opened.
+	private int AmountLeft
+	{
+		get { return partData.GetLevelModifiedAmount() - used; }
+	}
+
 	private void UpdateCounter()
 	{
-		itemCounter.SetCounter(IsLimited ? amountLeft : 0);
+		itemCounter.SetCounter(IsLimited ? AmountLeft : 0);
 	}
 
 	/// <summary>
@@ -71,14 +85,14 @@ public class CreatePartButton : MonoBehaviour, IBeginDragHandler, IDragHandler, 
 	{
 		if (partName == PartName || partName == PartName + "Flipped")
 		{
-			amountLeft++;
+			used--;
 			UpdateCounter();
 		}
 	}
 
 	public void OnBeginDrag(PointerEventData eventData)
 	{
-		if (!IsAvailable || (IsLimited && amountLeft <= 0) || !GameController.InteractionLock.IsOpen)
+		if (!IsAvailable || (IsLimited && AmountLeft <= 0) || !GameController.InteractionLock.IsOpen)
 		{
 			return;
 		}
@@ -87,7 +101,7 @@ public class CreatePartButton : MonoBehaviour, IBeginDragHandler, IDragHandler, 
 		Vector3 position = Camera.main.ScreenToWorldPoint(eventData.position - eventData.delta);
 		position.y = 0;
 		createdPart = PartCreator.Create(PartName, partCategory, position);
-		amountLeft--;
+		used++;
 		UpdateCounter();
 		createdPart.PartMover.PickUp(eventData, true);
 	}
@@ -122,7 +136,7 @@ public class CreatePartButton : MonoBehaviour, IBeginDragHandler, IDragHandler, 
 		PartDataUserMod userMod = new PartDataUserMod();
 		userMod.partPrefabName = PartName;
 		userMod.partCategoryName = partCategory;
-		userMod.amount = amountLeft;
+		userMod.amount = AmountLeft;
 		userMod.isUnlocked = partData.IsUnlockedByUser();
 		userMod.isNew = partData.IsNew();
 		return userMod;

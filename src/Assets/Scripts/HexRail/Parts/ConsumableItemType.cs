@@ -1,4 +1,5 @@
 public enum ConsumableItemType
 {
+	None,
 	Hay
 }

@@ -15,10 +15,27 @@ public class Cargo : PartComponent
 	{
 		base.Init(initializer);
 		part.MakeCargo(this);
+		MissionManager.RegisterCargo(part);
+	}
+
+	void Start()
+	{
+		MissionManager.AddPartToMissionTargetQueue(part);
+	}
+
+	void OnDestroy()
+	{
+		MissionManager.UnregisterCargo(part);
 	}
 
 	public void DestroyWithSmokePuff(float delay)
 	{
-		throw new System.NotImplementedException("P9");
+		Invoke("DestroyInSmokePuff", delay);
+	}
+
+	void DestroyInSmokePuff()
+	{
+		SmokePuff.Create(part.Transform.position);
+		Destroy(part.GameObject);
 	}
 }

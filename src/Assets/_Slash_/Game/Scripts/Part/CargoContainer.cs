@@ -1,8 +1,10 @@
 using UnityEngine;
 using System;
+using System.Collections;
 
 /// <summary>
-/// A part with slots that hold cargo (wagons, a cargo station's platform).
+/// A part with slots that hold cargo (wagons, a crane's platform, the monkey's tree). A cargo is in a slot while
+/// it stands under the slot's transform: a crane that lifts it out, or the monkey that throws it away, frees the slot.
 /// </summary>
 public class CargoContainer : PartComponent
 {
@@ -15,6 +17,18 @@ public class CargoContainer : PartComponent
 		base.Init(initializer);
 		part.MakeCargoContainer(this);
 		cargoInSlots = new Part[cargoSlots.Length];
+
+		// Cargo the prefab holds in its slots (a hay wagon's bales, a crane's crate) starts with the container.
+		for (int i = 0; i < cargoSlots.Length; i++)
+		{
+			Part cargo = cargoSlots[i].childCount > 0 ? cargoSlots[i].GetChild(0).GetComponent<Part>() : null;
+			if (cargo != null)
+			{
+				cargo.Init();
+				cargoInSlots[i] = cargo;
+				cargo.Cargo.cargoContainer = this;
+			}
+		}
 	}
 
 	public Transform GetCargoSlot(int slotIndex)
@@ -24,6 +38,15 @@ public class CargoContainer : PartComponent
 
 	public Part GetCargoInSlot(int slotIndex)
 	{
+		Part cargo = cargoInSlots[slotIndex];
+		if (cargo != null && cargo.Transform.parent != cargoSlots[slotIndex])
+		{
+			cargoInSlots[slotIndex] = null;
+			if (cargo.Cargo.cargoContainer == this)
+			{
+				cargo.Cargo.cargoContainer = null;
+			}
+		}
 		return cargoInSlots[slotIndex];
 	}
 
@@ -31,7 +54,7 @@ public class CargoContainer : PartComponent
 	{
 		for (int i = 0; i < cargoInSlots.Length; i++)
 		{
-			if (cargoInSlots[i] != null) return true;
+			if (GetCargoInSlot(i) != null) return true;
 		}
 		return false;
 	}
@@ -46,7 +69,7 @@ public class CargoContainer : PartComponent
 		int count = 0;
 		for (int i = 0; i < cargoInSlots.Length; i++)
 		{
-			if (cargoInSlots[i] == null) count++;
+			if (GetCargoInSlot(i) == null) count++;
 		}
 		if (count == 0) return -1;
 		int pick = UnityEngine.Random.Range(0, count);
@@ -61,7 +84,7 @@ public class CargoContainer : PartComponent
 	{
 		for (int i = 0; i < cargoInSlots.Length; i++)
 		{
-			if (cargoInSlots[i] != null && cargoInSlots[i].IsConsumableItem)
+			if (GetCargoInSlot(i) != null && cargoInSlots[i].IsConsumableItem)
 			{
 				consumableCargo = cargoInSlots[i];
 				return true;
@@ -75,14 +98,14 @@ public class CargoContainer : PartComponent
 	{
 		for (int i = 0; i < cargoInSlots.Length; i++)
 		{
-			if (cargoInSlots[i] == null) return TryAddCargoInSlot(cargo, i);
+			if (GetCargoInSlot(i) == null) return TryAddCargoInSlot(cargo, i);
 		}
 		return false;
 	}
 
 	public bool TryAddCargoInSlot(Part cargo, int slotIndex)
 	{
-		if (slotIndex < 0 || slotIndex >= cargoInSlots.Length || cargoInSlots[slotIndex] != null || !cargo.IsCargo)
+		if (slotIndex < 0 || slotIndex >= cargoInSlots.Length || GetCargoInSlot(slotIndex) != null || !cargo.IsCargo)
 		{
 			return false;
 		}
@@ -96,8 +119,26 @@ public class CargoContainer : PartComponent
 		return true;
 	}
 
+	/// <summary>
+	/// Moves the cargo over to a free slot in a short while, then adds it there; onDone tells whether it could.
+	/// </summary>
 	public void AddCargoByLerp(Part cargo, Action<bool> onDone)
 	{
-		throw new NotImplementedException("P9");
+		StartCoroutine(AddCargoByLerpRoutine(cargo, onDone));
+	}
+
+	IEnumerator AddCargoByLerpRoutine(Part cargo, Action<bool> onDone)
+	{
+		int slotIndex = GetRandomFreeSlotIndex();
+		if (slotIndex >= 0)
+		{
+			Vector3 from = cargo.Transform.position;
+			for (float t = 0; t < 1 && cargo != null; t += Time.deltaTime * 4)
+			{
+				cargo.Transform.position = Vector3.Lerp(from, cargoSlots[slotIndex].position, t);
+				yield return null;
+			}
+		}
+		onDone(cargo != null && TryAddCargoInSlot(cargo, slotIndex));
 	}
 }

@@ -21,26 +21,52 @@ public class Character : PartComponent
 	{
 		base.Init(initializer);
 		part.MakeCharacter(this);
+		MissionManager.RegisterCharacter(part);
 	}
 
+	void Start()
+	{
+		MissionManager.AddPartToMissionTargetQueue(part);
+	}
+
+	void OnDestroy()
+	{
+		MissionManager.UnregisterCharacter(part);
+	}
+
+	/// <summary>
+	/// A happy character: an animal makes its happy sound, and the joy stars fly to the joy meter if asked.
+	/// </summary>
 	public void ExpressJoy(bool showJoyEffect, bool updateSatisfaction)
 	{
-		throw new System.NotImplementedException("P11");
+		if (isAnimal)
+		{
+			eventAudio.PlayAnimalHappy3DAudio();
+		}
+		if (showJoyEffect)
+		{
+			JoyEffect.StartJoyEffect(part.Transform, isAnimal ? JoyEffect.Type.special : JoyEffect.Type.regular);
+		}
 	}
 
 	public void OnWasFeededConsumableItem()
 	{
-		throw new System.NotImplementedException("P8");
+		eventAudio.PlayAnimalEat3DAudio();
 	}
 
+	/// <summary>
+	/// A car drove into the character: it is pushed out of the car's way.
+	/// </summary>
 	public void HitByCar(Transform car)
 	{
-		throw new System.NotImplementedException("P10");
+		Vector3 away = part.Transform.position - car.position;
+		away.y = 0;
+		part.Transform.position += away.normalized;
 	}
 }
 
 /// <summary>
-/// A seat in a character container.
+/// A seat in a character container; its character sits under its transform.
 /// </summary>
 public class CharacterSlot
 {

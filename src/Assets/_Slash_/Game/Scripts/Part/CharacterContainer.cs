@@ -54,4 +54,32 @@ public class CharacterContainer : PartComponent
 	{
 		characterPickupEnabled = enable;
 	}
+
+	/// <summary>
+	/// Seats the character in the first free slot; false when none is free or it can't ride here.
+	/// </summary>
+	public bool TryAddCharacter(Character character)
+	{
+		if (!CanContain(character.Part))
+		{
+			return false;
+		}
+		CharacterSlot slot = slots.Find(s => s.character == null);
+		slot.character = character;
+		character.Slot = slot;
+		character.Part.Transform.SetParent(slot.transform, false);
+		character.Part.Transform.localPosition = Vector3.zero;
+		character.Part.Transform.localRotation = Quaternion.identity;
+		return true;
+	}
+
+	public void RemoveCharacter(Character character)
+	{
+		CharacterSlot slot = slots.Find(s => s.character == character);
+		if (slot != null)
+		{
+			slot.character = null;
+		}
+		character.Slot = null;
+	}
 }

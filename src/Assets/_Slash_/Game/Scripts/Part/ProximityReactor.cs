@@ -1,13 +1,39 @@
 using UnityEngine;
+using UnityEngine.Events;
 using System.Collections.Generic;
 
 /// <summary>
-/// A reactor that keeps the parts whose colliders are inside its trigger.
+/// A reactor that keeps the parts whose colliders are inside its trigger (of the layers it reacts to), and
+/// tells (onPartInRange) when one comes in.
 /// </summary>
 public class ProximityReactor : Reactor
 {
+	public LayerMask reactToLayers;
+	public UnityEvent onPartInRange;
+
+	private List<Part> partsInProximity = new List<Part>();
+
 	public List<Part> GetPartsInProximity()
 	{
-		throw new System.NotImplementedException("P9");
+		partsInProximity.RemoveAll(p => p == null);
+		return partsInProximity;
+	}
+
+	void OnTriggerEnter(Collider other)
+	{
+		Part otherPart = ReferenceManager.GetPart(other);
+		if (otherPart != null && otherPart != part && (reactToLayers & (1 << other.gameObject.layer)) != 0 && !partsInProximity.Contains(otherPart))
+		{
+			partsInProximity.Add(otherPart);
+			if (GameController.InPlayMode)
+			{
+				onPartInRange.Invoke();
+			}
+		}
+	}
+
+	void OnTriggerExit(Collider other)
+	{
+		partsInProximity.Remove(ReferenceManager.GetPart(other));
 	}
 }
