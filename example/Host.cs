@@ -66,14 +66,17 @@ public static class Host
 					break;
 				case "drag":
 					Vector2 from = Point(words, ref i, out target);
-					GameObject ignored;
-					Vector2 to = Point(words, ref i, out ignored);
+					int toIndex = i;
+					GameObject toObject;
+					Point(words, ref i, out toObject);
 					int steps = i < words.Length ? int.Parse(words[i]) : 10;
 					Pointer.Down(from, target);
 					Engine.Step();
 					for (int s = 1; s <= steps; s++)
 					{
-						Pointer.Move(Vector2.Lerp(from, to, (float)s / steps));
+						// Towards an object: where it shows now, as the camera or the object may move.
+						int at = toIndex;
+						Pointer.Move(Vector2.Lerp(from, Point(words, ref at, out toObject), (float)s / steps));
 						Engine.Step();
 					}
 					Pointer.Up();

@@ -8,7 +8,6 @@ using Xunit;
 
 public class BuildModeTests : GameTest
 {
-	const string Rails = "GUI/BuildModePartsMenu/Rails/ButtonPanel(Clone)/";
 	const string Ground = "GUI/BuildModePartsMenu/Ground/ButtonPanel(Clone)/";
 
 	Part[] Parts()

@@ -40,6 +40,41 @@ public abstract class GameTest : IDisposable
 		Assert.Equal("BuildScene", Engine.ActiveScene);
 	}
 
+	protected const string Rails = "GUI/BuildModePartsMenu/Rails/ButtonPanel(Clone)/";
+	protected const string Vehicles = "GUI/TrainStallPartsMenu/Vehicles/ButtonPanel(Clone)/";
+
+	/// <summary>The build camera's screen point of a world point on the ground (before the camera moves).</summary>
+	protected static string At(float x, float z)
+	{
+		return ((x / 13.333f + 1) * 512).ToString(System.Globalization.CultureInfo.InvariantCulture) + " "
+			+ ((z / 10 + 1) * 384).ToString(System.Globalization.CultureInfo.InvariantCulture);
+	}
+
+	/// <summary>A locomotive and the given wagons made in the garage: the set waits on the train-set button.</summary>
+	protected void MakeTrain(params string[] wagons)
+	{
+		Type("tap GUI/BuildModePartsMenu/TrainGarageButton", "wait 1", "drag " + Vehicles + "Locomotive 400 384");
+		for (int i = 0; i < wagons.Length; i++) Type("drag " + Vehicles + wagons[i] + " " + (300 - 100 * i) + " 384");
+		Type("tap GUI/GarageGraphics/ExitTrainEnabled", "wait 1");
+	}
+
+	protected static PathingAI Train()
+	{
+		return Engine.FindPath("World/Vehicles/Locomotive").GetComponent<PathingAI>();
+	}
+
+	// A loop round x = -3 .. -1, z = -2 .. 4 (its first pieces at (-3, 0, 0) and (-3, 0, 2) as asked), a switch at
+	// (-1, 0, 0) whose turn leads onto a dead-end rail at (1, 0, 0).
+	protected void LayLoop(string first = "RailStraight", string second = "RailStraight")
+	{
+		OpenNewWorld();
+		Type("drag " + Rails + first + " " + At(-3, 0),
+			"drag " + Rails + second + " " + At(-3, 2), "drag " + Rails + "RailCurve " + At(-3, 4), "drag " + Rails + "RailCurve " + At(-1, 4),
+			"drag " + Rails + "RailStraight " + At(-1, 2), "drag " + Rails + "RailSwitch " + At(-1, 0), "drag " + Rails + "RailCurve " + At(-1, 0),
+			"drag " + Rails + "RailCurve " + At(-2, -1), "drag " + Rails + "RailStraight " + At(1, 0));
+		Assert.Equal(9, Engine.FindPath("SnapPointManager").transform.childCount);
+	}
+
 	// No script may have thrown while the test ran (the player loop logs and goes on, as Unity does).
 	public void Dispose()
 	{

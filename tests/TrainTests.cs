@@ -7,46 +7,11 @@ using Xunit;
 
 public class TrainTests : GameTest
 {
-	const string Rails = "GUI/BuildModePartsMenu/Rails/ButtonPanel(Clone)/";
-	const string Vehicles = "GUI/TrainStallPartsMenu/Vehicles/ButtonPanel(Clone)/";
-
-	// The build camera's screen point of a world point on the ground (before the camera moves).
-	static string At(float x, float z)
-	{
-		return ((x / 13.333f + 1) * 512).ToString(System.Globalization.CultureInfo.InvariantCulture) + " "
-			+ ((z / 10 + 1) * 384).ToString(System.Globalization.CultureInfo.InvariantCulture);
-	}
-
-	// A loop round x = -3 .. -1, z = -2 .. 4: the first piece at (-3, 0, 0) (a station if asked), a switch at
-	// (-1, 0, 0) whose turn leads onto a dead-end rail at (1, 0, 0).
-	void LayLoop(bool withStation = false)
-	{
-		OpenNewWorld();
-		Type("drag " + Rails + (withStation ? "Station " : "RailStraight ") + At(-3, 0),
-			"drag " + Rails + "RailStraight " + At(-3, 2), "drag " + Rails + "RailCurve " + At(-3, 4), "drag " + Rails + "RailCurve " + At(-1, 4),
-			"drag " + Rails + "RailStraight " + At(-1, 2), "drag " + Rails + "RailSwitch " + At(-1, 0), "drag " + Rails + "RailCurve " + At(-1, 0),
-			"drag " + Rails + "RailCurve " + At(-2, -1), "drag " + Rails + "RailStraight " + At(1, 0));
-		Assert.Equal(9, Engine.FindPath("SnapPointManager").transform.childCount);
-	}
-
-	// A locomotive and two wagons made in the garage: the set waits on the train-set button.
-	void MakeTrain()
-	{
-		Type("tap GUI/BuildModePartsMenu/TrainGarageButton", "wait 1", "drag " + Vehicles + "Locomotive 400 384",
-			"drag " + Vehicles + "PassengerWagon 300 384", "drag " + Vehicles + "PassengerWagon 200 384",
-			"tap GUI/GarageGraphics/ExitTrainEnabled", "wait 1");
-	}
-
-	PathingAI Train()
-	{
-		return Engine.FindPath("World/Vehicles/Locomotive").GetComponent<PathingAI>();
-	}
-
 	// Lays the loop, makes the train and drops it on the rail at (-1, 0, 2), heading +z.
 	PathingAI TrainOnLoop(bool withStation = false)
 	{
-		LayLoop(withStation);
-		MakeTrain();
+		LayLoop(withStation ? "Station" : "RailStraight");
+		MakeTrain("PassengerWagon", "PassengerWagon");
 		Type("drag GUI/TrainSetButton/Locomotive " + At(-1, 2) + " 30");
 		return Train();
 	}
@@ -192,7 +157,7 @@ public class TrainTests : GameTest
 	{
 		OpenNewWorld();
 		Type("drag " + Rails + "RailStraight " + At(-3, 0), "drag " + Rails + "RailStraight " + At(-3, 2));
-		MakeTrain();
+		MakeTrain("PassengerWagon", "PassengerWagon");
 		Type("drag GUI/TrainSetButton/Locomotive " + At(-3, 2) + " 30");
 		Assert.NotNull(Engine.FindPath("GUI/TrainSetButton/Locomotive"));
 		Assert.False(Engine.FindPath("World/Parts/RailStraight").GetComponent<Part>().IsInteractionBlocked);

@@ -48,6 +48,7 @@ namespace UnityEngine
 			roots.Clear(); persistent.Clear(); coroutines.Clear(); timed.Clear(); destroyQueue.Clear();
 			pendingScene = null; pendingOperation = null; ActiveScene = null; fixedAccumulator = 0; Exceptions.Clear();
 			Time.Reset(); Input.Reset(); Resources.ClearCache(); PlayerPrefs.Forget(); EventSystems.EventSystem.current = null;
+			Random.rng = new System.Random(1); // every start rolls the same dice
 		}
 
 		public static IEnumerable<GameObject> Roots { get { return roots.ToList(); } }

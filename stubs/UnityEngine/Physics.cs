@@ -160,8 +160,8 @@ namespace UnityEngine
 				for (int j = i + 1; j < all.Count; j++)
 				{
 					Collider a = all[i], b = all[j];
-					if (a.transform.root == b.transform.root) continue;
-					if (a.attachedRigidbody == null && b.attachedRigidbody == null) continue;
+					// As in Unity, colliders of one body don't touch each other, and two without a body don't either.
+					if (a.attachedRigidbody == b.attachedRigidbody) continue;
 					if (a.bounds.Intersects(b.bounds)) now.Add(new KeyValuePair<Collider, Collider>(a, b));
 				}
 			foreach (KeyValuePair<Collider, Collider> p in now.Where(p => !touching.Contains(p)).ToList()) Contact(p, true);
