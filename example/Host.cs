@@ -108,6 +108,11 @@ public static class Host
 					Engine.Step();
 					Engine.Step();
 					break;
+				case "js":
+					// The page open in the in-app browser sends the game a message.
+					UnityEngine.Object.FindObjectOfType<InAppBrowserBridge>().onJSCallback.Invoke(line.Trim().Substring(2).Trim());
+					Engine.Step();
+					break;
 				case "pause":
 					Engine.PauseAndResume();
 					break;
@@ -122,7 +127,7 @@ public static class Host
 					Console.Write(words.Length > 1 ? Describe(Engine.FindPath(line.Trim().Substring(4).Trim())) : SceneTree());
 					break;
 				default:
-					Console.WriteLine("commands: tap, drag, pinch, type, done, cancel, key, pause, wait, show, quit");
+					Console.WriteLine("commands: tap, drag, pinch, js, type, done, cancel, key, pause, wait, show, quit");
 					break;
 			}
 		}

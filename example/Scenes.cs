@@ -184,6 +184,21 @@ public static class Scenes
 		Toggle deleteToggle = UI("DeleteButtonsToggle", settings.transform, 0, -60).AddComponent<Toggle>();
 		deleteToggle.isOn = IxrinixSettingsWindow.AreDeleteButtonsEnabled();
 		deleteToggle.onValueChanged.AddListener(IxrinixSettingsWindow.SetDeleteButtonsEnabled);
+
+		// The parents' links: the home page in the in-app browser, the social page, rating the game in its store
+		Button("HomePage", settings.transform, settings.AddComponent<BrowserOpener>().OnButtonClicked, 0, -120);
+		Button("SocialPage", settings.transform, settings.AddComponent<WebViewTest>().OpenWebView, 0, -180);
+		Button("RateUs", settings.transform, () => Application.OpenURL(AppSettings.GetRateUsUrl()), 0, -240);
+		GameObject browser = Node("InAppBrowser", null);
+		browser.AddComponent<InAppBrowserBridge>();
+		browser.AddComponent<InAppBrowserCommuncation>();
+
+		// The cross-promo button: shown only when the promo server answers (it can't be reached here)
+		GameObject promo = UI("CrossPromo", c, -450, -330);
+		CrossPromo crossPromo = promo.AddComponent<CrossPromo>();
+		crossPromo.buttonObject = Button("PromoButton", promo.transform, crossPromo.GoToMoreAppsPage).gameObject;
+		crossPromo.buttonObject.AddComponent<Animator>();
+		crossPromo.buttonGraphics = crossPromo.buttonObject.GetComponent<Image>();
 	}
 
 	//---- "BuildScene": a world in build mode, play mode and the train garage ----
@@ -328,6 +343,23 @@ public static class Scenes
 		joyMeter.levelParticles = Node("LevelParticles", joyHud.transform).AddComponent<ParticleSystem>();
 		joyMeter.starHitParticles = Node("StarHitParticles", joyHud.transform).AddComponent<ParticleSystem>();
 		joyMeter.joyTweenDuration = 1;
+
+		// Debug tools: frame counter, test counters, deleting the old autosave, and two cameras swapped with key C
+		GameObject tools = UI("DebugTools", c, -450, 0);
+		FPS fps = tools.AddComponent<FPS>();
+		tools.AddComponent<Text>();
+		fps.label = UI("Label", tools.transform).AddComponent<Text>();
+		tools.AddComponent<TestCounters>();
+		Button("DeleteAutoSave", tools.transform, tools.AddComponent<DeleteLevel>().DeleteAutoSave, 0, -60);
+		Node("ScrollDummy", null).AddComponent<DummyScroll>();
+		CameraSwapper swapper = Node("CameraSwapper", null).AddComponent<CameraSwapper>();
+		swapper.cameras = new Camera[2];
+		for (int i = 0; i < 2; i++)
+		{
+			swapper.cameras[i] = Node("DebugCamera" + i, swapper.transform, new Vector3(0, 30, -30 + 60 * i)).AddComponent<Camera>();
+			swapper.cameras[i].gameObject.AddComponent<AudioListener>();
+		}
+		swapper.currentCamera = swapper.cameras[0];
 
 		GameObject garageObject = Node("TrainGarage", null, new Vector3(0, 1000, 0));
 		TrainGarage garage = garageObject.AddComponent<TrainGarage>();

@@ -18,14 +18,14 @@ namespace UnityEngine
 		/// <summary>Called when a parameter is set: the host hangs a controller's animation events on it.</summary>
 		public event Action<string, object> ParameterChanged;
 		/// <summary>The animation events of the controller's clips: a clip started by a parameter or state calls a function of its object's scripts.</summary>
-		[Serializable] public class ClipEvent { public string start; public float time; public string function; }
+		[Serializable] public class ClipEvent { public string start; public float time; public string function; public string parameter; }
 		public ClipEvent[] clipEvents = new ClipEvent[0];
 		public Animator() { speed = 1; }
 		void Set(string name, object value) { parameters[name] = value; if (ParameterChanged != null) ParameterChanged(name, value); StartClip(name); }
 		void StartClip(string name)
 		{
 			foreach (ClipEvent e in clipEvents.Where(e => e.start == name))
-				Engine.After(e.time, () => { if (!IsNull(this) && go.activeInHierarchy) go.SendMessage(e.function); });
+				Engine.After(e.time, () => { if (!IsNull(this) && go.activeInHierarchy) go.SendMessage(e.function, string.IsNullOrEmpty(e.parameter) ? null : e.parameter); });
 		}
 
 		public static int StringToHash(string name) { int h = name.GetHashCode(); hashes[h] = name; return h; }
@@ -137,6 +137,7 @@ namespace UnityEngine.Audio
 		public string CurrentSnapshot { get; internal set; }
 
 		public bool SetFloat(string name, float value) { values[name] = value; return true; }
+		public bool GetFloat(string name, out float value) { return values.TryGetValue(name, out value); }
 		public AudioMixerSnapshot FindSnapshot(string name)
 		{
 			AudioMixerSnapshot s;

@@ -493,14 +493,22 @@ namespace UnityEngine
 	public static class Input
 	{
 		static readonly HashSet<KeyCode> down = new HashSet<KeyCode>();
+		static readonly List<Touch> touches = new List<Touch>();
 		static int frame = -1;
 		static string typed = "";
-		internal static void Reset() { down.Clear(); typed = ""; }
+		internal static void Reset() { down.Clear(); touches.Clear(); typed = ""; }
 		public static void PressKey(KeyCode key) { Sync(); down.Add(key); }
-		static void Sync() { if (frame != Engine.FrameCount) { down.Clear(); typed = ""; frame = Engine.FrameCount; } }
+		// The host's fingers, as touches of the frame that follows.
+		internal static void AddTouch(int fingerId, Vector2 position, TouchPhase phase) { Sync(); touches.Add(new Touch { fingerId = fingerId, position = position, phase = phase }); }
+		public static int touchCount { get { Sync(); return touches.Count; } }
+		public static Touch GetTouch(int index) { Sync(); return touches[index]; }
+		static void Sync() { if (frame != Engine.FrameCount) { down.Clear(); touches.Clear(); typed = ""; frame = Engine.FrameCount; } }
 		public static bool GetKeyDown(KeyCode key) { Sync(); return down.Contains(key); }
 		public static string inputString { get { Sync(); return typed; } }
 	}
+
+	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+	public struct Touch { public int fingerId; public Vector2 position; public TouchPhase phase; }
 
 	public enum TouchScreenKeyboardType { NamePhonePad = 6 }
 

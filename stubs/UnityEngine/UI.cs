@@ -200,6 +200,7 @@ namespace UnityEngine.EventSystems
 			else hit = new RaycastResult { gameObject = target };
 			PointerEventData data = new PointerEventData(EventSystem.current) { pointerId = id, position = position, pressPosition = position, pointerCurrentRaycast = hit, pointerPressRaycast = hit };
 			fingers[id] = data;
+			Input.AddTouch(id, position, TouchPhase.Began);
 			GameObject press = ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerDownHandler);
 			data.pointerPress = press ?? ExecuteEvents.GetEventHandler<IPointerClickHandler>(target);
 			data.pointerDrag = ExecuteEvents.GetEventHandler<IDragHandler>(target);
@@ -211,6 +212,7 @@ namespace UnityEngine.EventSystems
 			if (!fingers.TryGetValue(id, out data)) return;
 			data.delta = position - data.position;
 			data.position = position;
+			Input.AddTouch(id, position, TouchPhase.Moved);
 			RaycastResult hit;
 			RaycastAt(position, out hit);
 			data.pointerCurrentRaycast = hit;
@@ -229,6 +231,7 @@ namespace UnityEngine.EventSystems
 			if (!fingers.TryGetValue(id, out d)) return;
 			fingers.Remove(id);
 			d.delta = Vector2.zero;
+			Input.AddTouch(id, d.position, TouchPhase.Ended);
 			if (d.pointerPress != null) ExecuteEvents.Execute(d.pointerPress, d, ExecuteEvents.pointerUpHandler);
 			if (!d.dragging && d.pointerPress != null)
 			{

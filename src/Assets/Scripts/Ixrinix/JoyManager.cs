@@ -35,6 +35,10 @@ public class JoyManager : MonoBehaviour
 		CreateLockedPartsRewardQueue();
 		CreateItemsWithAmountsRewardList();
 
+		// The level-up reward test (a debug asset) can give the listed parts first.
+		overrideNormalLevelUpProcess = LevelUpRewardTest.Instance.overrideRewardSystem;
+		overrideRewardQueue = LevelUpRewardTest.Instance.GetQueueOfPartsToTest();
+
 		GameEventManager.onReceiveJoy += OnReceivedJoy;
 	}
 

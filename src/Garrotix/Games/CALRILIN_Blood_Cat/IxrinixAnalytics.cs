@@ -17,8 +17,9 @@ public static class IxrinixAnalytics {
 		AnalyticsBase.PressedButtonEvent("ProfileEditor", "ProfileName");
 	}
 
+	// The parents' settings: told once, the first time they are opened.
 	public static void PressedSettingsButton() {
-		AnalyticsBase.PressedButtonEvent("Menu", "Settings");
+		AnalyticsBase.OneShotPressedButtonEvent("Menu", "Settings");
 	}
 
 	public static void CreatedWorld() {
