@@ -308,6 +308,14 @@ public static class Scenes
 		Button cheat = Button("ItemUnlockCheat", c, null, -450, 250);
 		UI("Text", cheat.transform).AddComponent<Text>();
 		cheat.gameObject.AddComponent<ItemUnlockCheatButton>();
+		// The parts menu's own switch back to play mode
+		Toggle modulesToggle = UI("GameModeToggle (1)", controller.buildModePartsMenu.transform, 0, -270).AddComponent<Toggle>();
+		modulesToggle.onValueChanged.AddListener(isOn =>
+		{
+			if (!isOn) return;
+			modulesToggle.isOn = false;
+			controller.OnToggledGameMode(true);
+		});
 		Button("TrainGarageButton", controller.buildModePartsMenu.transform, () => GameController.SwitchGameState(GameState.TrainGarageMode), 0, -330);
 		Button("BackFromTrainGarage", controller.trainStallPartsMenu.transform, () => GameController.SwitchGameState(GameState.BuildMode), 0, -330);
 		UI("TrainSetButton", c, -450, -330).AddComponent<TrainSetButton>();
@@ -318,11 +326,15 @@ public static class Scenes
 		VehicleHUD vehicleHud = vehicleHudObject.AddComponent<VehicleHUD>();
 		vehicleHud.gasPedal = UI("Gas", vehicleHudObject.transform, 250, 0).AddComponent<Toggle>();
 		vehicleHud.reverseGear = UI("Reverse", vehicleHudObject.transform, 150, 0).AddComponent<Toggle>();
-		vehicleHud.steeringWheel = UI("Steering", vehicleHudObject.transform, -150, 0, 200, 50).AddComponent<Slider>();
+		vehicleHud.steeringWheel = UI("Steering", vehicleHudObject.transform, -150, 50, 200, 50).AddComponent<Slider>();
 		vehicleHud.steeringWheel.minValue = -1;
 		Button("FirstPerson", vehicleHudObject.transform, () => CameraManager.PlayCameraMover.ToggleFirstAndThirdPersonView(), -300, 0);
 		vehicleHudObject.SetActive(false);
-		UI("StationHUD", c, 0, -300, 600, 100).AddComponent<StationHUD>().gameObject.SetActive(false);
+		vehicleHud.throttle = UI("Throttle", vehicleHudObject.transform, -150, 0, 200, 50).AddComponent<Slider>();
+		vehicleHud.throttle.minValue = -1;
+		GameObject stationHudObject = UI("StationHUD", c, 0, -300, 600, 100);
+		stationHudObject.AddComponent<StationHUD>().goButton = Button("Go", stationHudObject.transform, null, 250, 0);
+		stationHudObject.SetActive(false);
 		GameObject craneHudObject = UI("CraneHUD", c, 0, -300, 600, 100);
 		CraneHUD craneHud = craneHudObject.AddComponent<CraneHUD>();
 		craneHud.rotationSlider = UI("Rotation", craneHudObject.transform, -150, 0, 200, 50).AddComponent<Slider>();
@@ -331,6 +343,17 @@ public static class Scenes
 		craneHud.switchWagonButton = Button("SwitchWagon", craneHudObject.transform, null, 150, 0);
 		craneHud.goButton = Button("Go", craneHudObject.transform, null, 250, 0);
 		craneHudObject.SetActive(false);
+
+		// The tutorial's guide, with its speech bubble
+		GameObject guide = UI("TutorialCharacter", c, -350, 200, 200, 200);
+		guide.AddComponent<Canvas>();
+		TutorialCharacter tutorialCharacter = guide.AddComponent<TutorialCharacter>();
+		tutorialCharacter.animator = guide.AddComponent<Animator>();
+		Character2D character2D = UI("Character2D", guide.transform).AddComponent<Character2D>();
+		character2D.animator = character2D.gameObject.AddComponent<Animator>();
+		character2D.speechBubble = UI("Bubble", character2D.transform, 150, 100, 300, 150);
+		character2D.speechBubbleContentGroup = UI("Content", UI("Panel", character2D.speechBubble.transform).transform).transform;
+		character2D.speechBubble.SetActive(false);
 
 		GameObject joy = UI("JoyMeter", c, 0, 330);
 		JoyMeter joyMeter = joy.AddComponent<JoyMeter>();

@@ -34,32 +34,27 @@ public class WorldTests : GameTest
 	}
 
 	[Fact]
-	public void P6_TheCraneLiftsItsCrateIntoTheWagonAtItAndSendsTheTrainOn()
+	public void P6_TheCraneTakesTheCrateOffTheWagonAtItOntoItsPlatformAndSendsTheTrainOn()
 	{
 		OpenNewWorld();
 		LayLoop("RailStraight", "CraneSmall");
 		MakeTrain("CargoWagon", "PassengerWagon");
 		Type("drag GUI/TrainSetButton/Locomotive " + At(-1, 2) + " 30", "tap GUI/GameModeToggle", "tap World/Parts/CraneSmall", "wait 0.5");
 		Assert.True(Engine.FindPath("GUI/CraneHUD").activeSelf);
-		Part crate = Engine.FindPath("World/Parts/CraneSmall/Platform/Slot0/Crate").GetComponent<Part>();
 		Part crane = Engine.FindPath("World/Parts/CraneSmall").GetComponent<Part>();
+		Part wagon = Engine.FindPath("World/Vehicles/Locomotive/CargoWagon").GetComponent<Part>();
+		Part crate = wagon.CargoContainer.GetCargoInSlot(0);
+		VehicleDockingSpot spot = crane.VehicleDockingSpot;
+		Assert.True(WaitFor(() => spot.DockedVehicle != null, 10));
 
-		// Round to the platform (the crane's limit), take the crate, and back over the track
-		// (the slider is let go in its middle: back where the drag started, so the drag is a little sideways)
+		// Take the crate, round to the platform (the crane's limit) and set it down there
+		Type("tap GUI/CraneHUD/Lift", "wait 1.5");
+		Assert.Equal("CargoSpot", crate.Transform.parent.name);
+		Assert.False(wagon.CargoContainer.HasCargo());
 		Type("drag GUI/CraneHUD/Rotation 262 84", "wait 3", "drag GUI/CraneHUD/Rotation 362 104", "wait 0.5");
 		Assert.Equal(100f, TowerAngle(), 0);
 		Type("tap GUI/CraneHUD/Lift", "wait 1.5");
-		Assert.False(crane.CargoContainer.HasCargo());
-		Assert.Equal("CargoSpot", crate.Transform.parent.name);
-		Type("drag GUI/CraneHUD/Rotation 462 84");
-		Assert.True(WaitFor(() => TowerAngle() < 15, 3));
-		Type("drag GUI/CraneHUD/Rotation 362 104");
-
-		VehicleDockingSpot spot = crane.VehicleDockingSpot;
-		Assert.True(WaitFor(() => spot.DockedVehicle != null, 10));
-		Type("tap GUI/CraneHUD/Lift", "wait 1.5");
-		Part wagon = Engine.FindPath("World/Vehicles/Locomotive/CargoWagon").GetComponent<Part>();
-		Assert.Same(wagon.CargoContainer, crate.Cargo.cargoContainer);
+		Assert.Same(crate, crane.CargoContainer.GetCargoInSlot(0));
 
 		Type("tap GUI/CraneHUD/Go", "wait 1");
 		Assert.Null(spot.DockedVehicle);

@@ -22,6 +22,17 @@ public class GameController : MonoBehaviour
 		interactionLock = new InteractionLock();
 	}
 
+	/// <summary>
+	/// The tutorial world starts with a train ride: in play mode.
+	/// </summary>
+	void Start()
+	{
+		if (Tutorial.TutorialInProgress)
+		{
+			GeneralGUI.GameModeToggle.isOn = true;
+		}
+	}
+
 	void OnDestroy()
 	{
 		if (instance == this)

@@ -36,6 +36,17 @@ public class LevelData
 		return mods;
 	}
 
+	/// <summary>
+	/// Keeps a part that sits in a container's slot; returns its index in the contained objects.
+	/// </summary>
+	public int AddContainedPart(Part part, int slot, LevelData levelData)
+	{
+		ContainedPartStateData data = new ContainedPartStateData();
+		data.containedPart = part.GetPartStateData(levelData);
+		data.containedInSlot = slot;
+		return AddContainedPartStateData(data);
+	}
+
 	public List<PartStateData> GetPartStatesOfContainedPartStates()
 	{
 		List<PartStateData> states = new List<PartStateData>();
@@ -79,6 +90,9 @@ public class PartStateData
 	public List<int> indexesOfFollowers;
 	public SerializableVector3[] pickupPositions;
 	public SerializableQuaternion[] pickupRotations;
+
+	// Containers: the parts in their slots (in the level's contained objects)
+	public List<int> indexesOfContainedParts;
 
 	// Track switches
 	public bool isSwitched;

@@ -2,15 +2,18 @@ using UnityEngine.UI;
 
 /// <summary>
 /// The controls of the viewed vehicle; a road vehicle takes the gas pedal, the gear (forward or reverse) and the
-/// steering wheel from them.
+/// steering wheel from them, a train the speed the player sets with the throttle.
 /// </summary>
 public class VehicleHUD : HUD
 {
 	public Toggle gasPedal;
 	public Toggle reverseGear;
 	public Slider steeringWheel;
+	public Slider throttle;
 
 	private LandVehicle landVehicle;
+	private PathingAI train;
+	private float lastThrottle;
 
 	public override void Activate(Part part)
 	{
@@ -19,6 +22,11 @@ public class VehicleHUD : HUD
 		if (landVehicle != null)
 		{
 			landVehicle.Activate();
+		}
+		train = part.AI as PathingAI;
+		if (train != null)
+		{
+			throttle.value = lastThrottle = train.RequestedSpeed;
 		}
 	}
 
@@ -29,6 +37,7 @@ public class VehicleHUD : HUD
 			landVehicle.Deactivate();
 			landVehicle = null;
 		}
+		train = null;
 		base.Deactivate(part);
 	}
 
@@ -37,6 +46,12 @@ public class VehicleHUD : HUD
 		if (landVehicle != null)
 		{
 			landVehicle.SendInputToVehicle(reverseGear.isOn ? -1 : 1, gasPedal.isOn, steeringWheel.value);
+		}
+		// The throttle moved by the player sets the train's speed.
+		if (train != null && throttle.value != lastThrottle)
+		{
+			lastThrottle = throttle.value;
+			train.RequestTargetSpeed(throttle.value);
 		}
 	}
 }

@@ -103,6 +103,7 @@ public class CreatePartButton : MonoBehaviour, IBeginDragHandler, IDragHandler, 
 		createdPart = PartCreator.Create(PartName, partCategory, position);
 		used++;
 		UpdateCounter();
+		Tutorial.OnPickedUpTrack(createdPart);
 		createdPart.PartMover.PickUp(eventData, true);
 	}
 

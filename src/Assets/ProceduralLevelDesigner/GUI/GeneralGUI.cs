@@ -14,6 +14,18 @@ public class GeneralGUI : MonoBehaviour
 	void Awake()
 	{
 		instance = this;
+		GameEventManager.onSwitchedGameStateEvent += HandleSwitchedGameStateEvent;
+	}
+
+	void OnDestroy()
+	{
+		GameEventManager.onSwitchedGameStateEvent -= HandleSwitchedGameStateEvent;
+	}
+
+	// The toggle shows the game mode however it was switched.
+	void HandleSwitchedGameStateEvent(GameState oldState, GameState newState)
+	{
+		gameModeToggle.isOn = newState == GameState.PlayMode;
 	}
 
 	public static Canvas Canvas

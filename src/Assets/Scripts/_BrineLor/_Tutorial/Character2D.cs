@@ -1,7 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// The tutorial's guide on the screen: animations and a speech bubble.
+/// The tutorial's guide on the screen: animations and a speech bubble with the content named by its key
+/// (GUI/TutorialBubbles/&lt;key&gt;). The game's Character2D events reach it as well.
 /// </summary>
 public class Character2D : MonoBehaviour
 {
@@ -12,20 +13,54 @@ public class Character2D : MonoBehaviour
 		Wave
 	}
 
+	public Animator animator;
+	public GameObject speechBubble;
 	public Transform speechBubbleContentGroup;
+
+	void Awake()
+	{
+		GameEventManager.onPlayCharacter2DAnimationEvent += PlayAnimation;
+		GameEventManager.onCharacter2DShowSpeechBubbleEvent += ShowSpeechBubbleFor;
+	}
+
+	void OnDestroy()
+	{
+		GameEventManager.onPlayCharacter2DAnimationEvent -= PlayAnimation;
+		GameEventManager.onCharacter2DShowSpeechBubbleEvent -= ShowSpeechBubbleFor;
+	}
 
 	public void PlayAnimation(AnimationType animationType)
 	{
-		throw new System.NotImplementedException("P13");
+		animator.SetTrigger(animationType.ToString());
 	}
 
 	public void ShowSpeechBubble(string content)
 	{
-		throw new System.NotImplementedException("P13");
+		HideSpeechBubble(true);
+		Instantiate(Resources.Load("GUI/TutorialBubbles/" + content), speechBubbleContentGroup, false);
+		speechBubble.SetActive(true);
+	}
+
+	private void ShowSpeechBubbleFor(string content, float duration)
+	{
+		ShowSpeechBubble(content);
+		Invoke("HideSpeechBubbleKeepingContent", duration);
+	}
+
+	private void HideSpeechBubbleKeepingContent()
+	{
+		HideSpeechBubble(false);
 	}
 
 	public void HideSpeechBubble(bool destroyContent)
 	{
-		throw new System.NotImplementedException("P13");
+		speechBubble.SetActive(false);
+		if (destroyContent)
+		{
+			foreach (Transform content in speechBubbleContentGroup)
+			{
+				Destroy(content.gameObject);
+			}
+		}
 	}
 }

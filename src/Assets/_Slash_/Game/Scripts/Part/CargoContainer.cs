@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections;
+using System.Collections.Generic;
 
 /// <summary>
 /// A part with slots that hold cargo (wagons, a crane's platform, the monkey's tree). A cargo is in a slot while
@@ -24,10 +25,48 @@ public class CargoContainer : PartComponent
 			Part cargo = cargoSlots[i].childCount > 0 ? cargoSlots[i].GetChild(0).GetComponent<Part>() : null;
 			if (cargo != null)
 			{
+				cargo.partCategory = "Cargo";
 				cargo.Init();
 				cargoInSlots[i] = cargo;
 				cargo.Cargo.cargoContainer = this;
 			}
+		}
+	}
+
+	public override void AddStateData(PartStateData partStateData, LevelData levelData)
+	{
+		partStateData.indexesOfContainedParts = new List<int>();
+		for (int i = 0; i < cargoSlots.Length; i++)
+		{
+			if (GetCargoInSlot(i) != null)
+			{
+				partStateData.indexesOfContainedParts.Add(levelData.AddContainedPart(cargoInSlots[i], i, levelData));
+			}
+		}
+	}
+
+	/// <summary>
+	/// A saved container holds what was saved in it, instead of what its prefab brings.
+	/// </summary>
+	public override void ApplyStateData(PartStateData partStateData, LevelData levelData)
+	{
+		if (partStateData.indexesOfContainedParts == null)
+		{
+			return;
+		}
+		for (int i = 0; i < cargoSlots.Length; i++)
+		{
+			if (GetCargoInSlot(i) != null)
+			{
+				cargoInSlots[i].Transform.parent = null;
+				Destroy(cargoInSlots[i].GameObject);
+				cargoInSlots[i] = null;
+			}
+		}
+		for (int i = 0; i < partStateData.indexesOfContainedParts.Count; i++)
+		{
+			ContainedPartStateData contained = levelData.containedObjects[partStateData.indexesOfContainedParts[i]];
+			TryAddCargoInSlot(PartCreator.Create(contained.containedPart, levelData, transform), contained.containedInSlot);
 		}
 	}
 

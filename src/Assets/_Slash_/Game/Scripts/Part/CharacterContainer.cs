@@ -22,6 +22,30 @@ public class CharacterContainer : PartComponent
 		}
 	}
 
+	public override void AddStateData(PartStateData partStateData, LevelData levelData)
+	{
+		partStateData.indexesOfContainedParts = new List<int>();
+		for (int i = 0; i < slots.Count; i++)
+		{
+			if (slots[i].character != null)
+			{
+				partStateData.indexesOfContainedParts.Add(levelData.AddContainedPart(slots[i].character.Part, i, levelData));
+			}
+		}
+	}
+
+	public override void ApplyStateData(PartStateData partStateData, LevelData levelData)
+	{
+		if (partStateData.indexesOfContainedParts != null)
+		{
+			for (int i = 0; i < partStateData.indexesOfContainedParts.Count; i++)
+			{
+				ContainedPartStateData contained = levelData.containedObjects[partStateData.indexesOfContainedParts[i]];
+				TryAddCharacter(PartCreator.Create(contained.containedPart, levelData, transform).Character);
+			}
+		}
+	}
+
 	public bool CanContain(Part other)
 	{
 		if (!other.IsCharacter || (other.IsAnimal && !CanContainAnimals))
