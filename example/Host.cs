@@ -34,9 +34,13 @@ public static class Host
 			i += 2;
 			return p;
 		}
-		target = Engine.FindPath(words[i]);
+		// A path may hold spaces ("GameModeToggle (1)"): the shortest run of words that names an object.
+		for (int end = i + 1; end <= words.Length && target == null; end++)
+		{
+			target = Engine.FindPath(string.Join(" ", words, i, end - i));
+			if (target != null) i = end;
+		}
 		if (target == null) throw new ArgumentException("no object " + words[i]);
-		i++;
 		// An object of a screen-space canvas (unscaled) stands at its screen point; other UI is pressed in the screen's middle.
 		Camera cam = Camera.main;
 		if (target.transform is RectTransform)

@@ -179,6 +179,21 @@ namespace UnityEngine
 			return list;
 		}
 
+		// A script destroyed in the frame it was made in never starts.
+		static void StartNewScripts()
+		{
+			foreach (MonoBehaviour mb in LiveScripts())
+				if (!mb.started && mb.awoken && !mb.destroyed && mb.isActiveAndEnabled && !destroyQueue.Contains(mb)) { mb.started = true; Call(mb, "Start", null); }
+		}
+
+		// The frame's updates reach started scripts only: one made during the frame starts before its first update.
+		static void SendUpdate(string message)
+		{
+			StartNewScripts();
+			foreach (MonoBehaviour mb in LiveScripts())
+				if (mb.started && !mb.destroyed && mb.enabled && mb.go.activeInHierarchy && Has(mb, message)) Call(mb, message, null);
+		}
+
 		static void Send(string message, object arg = null)
 		{
 			foreach (MonoBehaviour mb in LiveScripts())
@@ -197,20 +212,18 @@ namespace UnityEngine
 		/// <summary>Runs one frame of the player loop with a fixed delta time.</summary>
 		public static void Step()
 		{
-			// A script destroyed in the frame it was made in never starts.
-			foreach (MonoBehaviour mb in LiveScripts())
-				if (!mb.started && mb.awoken && !mb.destroyed && !destroyQueue.Contains(mb)) { mb.started = true; Call(mb, "Start", null); }
+			StartNewScripts();
 
 			fixedAccumulator += Time.deltaTime;
 			while (fixedAccumulator >= Time.fixedDeltaTime - 1e-6f)
 			{
 				fixedAccumulator -= Time.fixedDeltaTime;
-				Send("FixedUpdate");
+				SendUpdate("FixedUpdate");
 				Physics.Simulate();
 				Resume(co => co.waiting is WaitForFixedUpdate);
 			}
 
-			Send("Update");
+			SendUpdate("Update");
 			Resume(co => (co.waiting == null && co.frame < FrameCount) || (co.waiting is WaitForSeconds && ((WaitForSeconds)co.waiting).until <= Time.time)
 				|| (co.waiting is AsyncOperation && ((AsyncOperation)co.waiting).isDone) || (co.waiting is Coroutine && ((Coroutine)co.waiting).done));
 			foreach (KeyValuePair<float, Action> t in timed.Where(t => t.Key <= Time.time).ToList())
@@ -218,7 +231,7 @@ namespace UnityEngine
 				timed.Remove(t);
 				try { t.Value(); } catch (Exception e) { LogException(e); }
 			}
-			Send("LateUpdate");
+			SendUpdate("LateUpdate");
 			Resume(co => co.waiting is WaitForEndOfFrame);
 			FlushDestroyed();
 
