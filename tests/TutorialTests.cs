@@ -40,7 +40,7 @@ public class TutorialTests : GameTest
 		Assert.NotNull(Engine.FindPath("GUI/TutorialCharacter/Character2D/Bubble/Panel/Content/TutorialBubbleDriveTrain(Clone)"));
 
 		// 1: take the train and start it with the throttle
-		Type("tap World/Vehicles/Locomotive", "wait 0.5", "drag GUI/VehicleHUD/Throttle 412 84");
+		Type("tap World/Vehicles/Locomotive", "wait 0.5", "drag GUI/VehicleHUD/Throttle 462 84 2");
 		Assert.Null(Engine.FindPath("GUI/TutorialHand(Clone)"));
 		VehicleDockingSpot firstStation = PartAt("World/Parts/Station").VehicleDockingSpot;
 		Assert.True(WaitFor(() => firstStation.DockedVehicle != null, 20), "at the first station " + train.Transform.position);
