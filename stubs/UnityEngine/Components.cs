@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine, UnityEngine.Audio, UnityEngine.Analytics): Animator, audio,
-// particles, renderers and canvases keep their parameters and state; nothing is drawn or heard.
+// particles, renderers and canvases keep their parameters and state; nothing is drawn or heard. An Animator
+// calls the animation events of its clips as set on it (clipEvents), in place of a controller asset.
 // Analytics prints the events it is sent. Not Unity's code: written from the game's calls.
 using System;
 using System.Collections.Generic;
