@@ -328,10 +328,10 @@ public static class Scenes
 		vehicleHud.reverseGear = UI("Reverse", vehicleHudObject.transform, 150, 0).AddComponent<Toggle>();
 		vehicleHud.steeringWheel = UI("Steering", vehicleHudObject.transform, -150, 50, 200, 50).AddComponent<Slider>();
 		vehicleHud.steeringWheel.minValue = -1;
-		Button("FirstPerson", vehicleHudObject.transform, () => CameraManager.PlayCameraMover.ToggleFirstAndThirdPersonView(), -300, 0);
-		vehicleHudObject.SetActive(false);
 		vehicleHud.throttle = UI("Throttle", vehicleHudObject.transform, -150, 0, 200, 50).AddComponent<Slider>();
 		vehicleHud.throttle.minValue = -1;
+		Button("FirstPerson", vehicleHudObject.transform, () => CameraManager.PlayCameraMover.ToggleFirstAndThirdPersonView(), -300, 0);
+		vehicleHudObject.SetActive(false);
 		GameObject stationHudObject = UI("StationHUD", c, 0, -300, 600, 100);
 		stationHudObject.AddComponent<StationHUD>().goButton = Button("Go", stationHudObject.transform, null, 250, 0);
 		stationHudObject.SetActive(false);

@@ -33,6 +33,13 @@ public abstract class GameTest : IDisposable
 		foreach (string line in lines) Host.Execute(line);
 	}
 
+	/// <summary>Runs the game until the condition holds, for at most the given seconds.</summary>
+	protected bool WaitFor(Func<bool> condition, float seconds)
+	{
+		for (float t = 0; t < seconds && !condition(); t += 0.1f) Type("wait 0.1");
+		return condition();
+	}
+
 	/// <summary>A new profile in slot 0 that opens a new world: the program in the build scene.</summary>
 	protected void OpenNewWorld()
 	{

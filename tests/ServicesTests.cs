@@ -110,7 +110,7 @@ public class ServicesTests : GameTest
 		ParticleSystem steam = Engine.FindPath("World/Vehicles/Locomotive/Chimney/Steam").GetComponent<ParticleSystem>();
 		Assert.True(steam.emission.enabled);
 		VehicleDockingSpot station = Engine.FindPath("World/Parts/Station").GetComponent<VehicleDockingSpot>();
-		for (int i = 0; i < 100 && Mathf.Abs(Train().Transform.position.z) > 0.5f; i++) Type("wait 0.1");
+		WaitFor(() => Mathf.Abs(Train().Transform.position.z) <= 0.5f, 10);
 		Assert.Equal(-3f, Train().Transform.position.x, 0);
 		Assert.False(steam.emission.enabled);
 	}

@@ -6,12 +6,6 @@ using Xunit;
 
 public class TutorialTests : GameTest
 {
-	bool WaitFor(Func<bool> condition, float seconds)
-	{
-		for (float t = 0; t < seconds && !condition(); t += 0.1f) Type("wait 0.1");
-		return condition();
-	}
-
 	// The screen point of a world point for the camera in use.
 	static string ScreenOf(Vector3 world)
 	{

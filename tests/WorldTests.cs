@@ -9,13 +9,6 @@ public class WorldTests : GameTest
 	const string Characters = "GUI/BuildModePartsMenu/Characters/ButtonPanel(Clone)/";
 	const string Scenery = "GUI/BuildModePartsMenu/Scenery/ButtonPanel(Clone)/";
 
-	// Runs the game until the condition holds, for at most the given seconds.
-	bool WaitFor(System.Func<bool> condition, float seconds)
-	{
-		for (float t = 0; t < seconds && !condition(); t += 0.1f) Type("wait 0.1");
-		return condition();
-	}
-
 	// A straight line of rails from z = -1 to z = 7 at x = -3, with a locomotive and the given wagons on it,
 	// running towards the end (where it stops).
 	PathingAI TrainOnLine(params string[] wagons)

@@ -212,8 +212,6 @@ namespace UnityEngine
 		/// <summary>Runs one frame of the player loop with a fixed delta time.</summary>
 		public static void Step()
 		{
-			StartNewScripts();
-
 			fixedAccumulator += Time.deltaTime;
 			while (fixedAccumulator >= Time.fixedDeltaTime - 1e-6f)
 			{
