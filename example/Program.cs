@@ -11,6 +11,7 @@
 //   show [path]                      the scene's objects, or one object with its components' fields
 //   quit
 using System;
+using UnityEngine;
 
 public static class Program
 {
@@ -24,5 +25,6 @@ public static class Program
 			if (!Host.Execute(line)) break;
 			Console.Write("> ");
 		}
+		Engine.Quit();
 	}
 }

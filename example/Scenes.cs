@@ -243,7 +243,12 @@ public static class Scenes
 
 		Node("EventSystem", null).AddComponent<EventSystem>();
 		Audio();
-		Node("DefaultAudio", null).AddComponent<DefaultAudio>();
+		DefaultAudio defaultAudio = Node("DefaultAudio", null).AddComponent<DefaultAudio>();
+		defaultAudio.createPartAudio = Resources.Load<AudioClip>("Sound/SFX/Parts/Create");
+		defaultAudio.destroyPartAudio = Resources.Load<AudioClip>("Sound/SFX/Parts/Destroy");
+		defaultAudio.pickupPartAudio = Resources.Load<AudioClip>("Sound/SFX/Parts/Pickup");
+		defaultAudio.dropPartAudio = Resources.Load<AudioClip>("Sound/SFX/Parts/Drop");
+		defaultAudio.trainGarageDropAudio = Resources.Load<AudioClip>("Sound/SFX/Parts/TrainGarageDrop");
 		Node("SceneLoader", null).AddComponent<SceneLoader>();
 		Node("SnapPointManager", null).AddComponent<SnapPointManager>();
 		Node("WaterSnapPointManager", null).AddComponent<WaterSnapPointManager>();

@@ -22,7 +22,7 @@ public abstract class GameTest : IDisposable
 	/// <summary>Quits and starts the program again: only what was saved is left.</summary>
 	protected void Restart()
 	{
-		PlayerPrefs.Save(); // as Unity does when the app quits
+		Engine.Quit();
 		UserProfileManager.Reload();
 		Host.Start();
 	}

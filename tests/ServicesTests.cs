@@ -37,6 +37,7 @@ public class ServicesTests : GameTest
 
 		OpenNewWorld();
 		Type("tap GUI/BuildModePartsMenu/Scenery", "drag " + Scenery + "FunParkBooth " + At(4, 4));
+		Assert.Same(DefaultAudio.Instance.dropPartAudio, AudioManager.Instance.sfx.LastPlayed);
 		AudioSource music = Engine.FindPath("World/Parts/FunParkBooth/Music").GetComponent<AudioSource>();
 		AudioSource jingle = Engine.FindPath("World/Parts/FunParkBooth/Jingle").GetComponent<AudioSource>();
 		Assert.False(music.isPlaying);

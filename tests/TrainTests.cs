@@ -42,13 +42,11 @@ public class TrainTests : GameTest
 	public void P2_TheTrainRunsRoundTakesTheSwitchAsSetAndStopsBeforeTheTrackEnd()
 	{
 		PathingAI train = TrainOnLoop();
-		Type("tap GUI/GameModeToggle", "wait 4");
-		Assert.Equal(-3f, train.Transform.position.x, 1);
-		Type("wait 4");
-		Assert.Equal(-1f, train.Transform.position.x, 1);
-		Assert.True(train.Transform.position.z > 2);
+		Type("tap GUI/GameModeToggle");
+		Assert.True(WaitFor(() => train.Transform.position.x < -2.95f, 10));
+		Assert.True(WaitFor(() => train.Transform.position.x > -1.05f && train.Transform.position.z > 2, 10));
 
-		Type("wait 1", "tap World/Parts/RailSwitch/Lever", "wait 8");
+		Type("wait 4", "tap World/Parts/RailSwitch/Lever", "wait 12");
 		Assert.Equal(new Vector3(0, 0, 0), Round(train.Transform.position));
 		Assert.Equal(MotionState.stopped, train.GetMotionState());
 		Assert.Equal(90f, train.Transform.eulerAngles.y, 1);
@@ -66,14 +64,15 @@ public class TrainTests : GameTest
 		{
 			PathingAI train = TrainOnLoop(true);
 			VehicleDockingSpot station = Engine.FindPath("World/Parts/Station").GetComponent<VehicleDockingSpot>();
-			Type("tap GUI/GameModeToggle", "wait 7");
-			Assert.Equal(1, stops);
+			Type("tap GUI/GameModeToggle");
+			Assert.True(WaitFor(() => stops == 1, 12));
 			Assert.Same(train.Vehicle, station.DockedVehicle);
 			Vector3 docked = train.Transform.position;
-			Type("wait 1");
+			Type("wait 2.8");
 			Assert.Equal(docked, train.Transform.position);
+			Assert.Equal(0, leaves);
 
-			Type("wait 3");
+			Type("wait 0.5");
 			Assert.Equal(1, leaves);
 			Assert.Null(station.DockedVehicle);
 			Assert.NotEqual(docked, train.Transform.position);

@@ -63,13 +63,13 @@ public class WorldTests : GameTest
 		MakeTrain("PassengerWagon");
 		Type("drag GUI/TrainSetButton/Locomotive " + At(-1, 2) + " 30", "tap GUI/GameModeToggle");
 		VehicleDockingSpot station = Engine.FindPath("World/Parts/Station").GetComponent<VehicleDockingSpot>();
-		Assert.True(WaitFor(() => station.DockedVehicle != null, 10));
+		Assert.True(WaitFor(() => station.DockedVehicle != null, 15));
 
 		Type("tap World/Parts/Station", "wait 0.5", "drag World/Parts/Station/Platform/Seat0/Boy World/Vehicles/Locomotive/PassengerWagon");
 		Part wagon = Engine.FindPath("World/Vehicles/Locomotive/PassengerWagon").GetComponent<Part>();
 		Assert.Same(wagon.CharacterContainer, boy.Character.Slot.CharacterContainer);
 		Assert.True(station.Part.CharacterContainer.IsEmpty());
-		Type("wait 4");
+		Type("wait 6");
 		Assert.True(Vector3.Distance(wagon.Transform.position, boy.Transform.position) < 1.5f);
 		Assert.True(boy.Transform.position.x > -3.5f);
 	}
@@ -86,7 +86,7 @@ public class WorldTests : GameTest
 		try
 		{
 			PathingAI train = TrainOnLine("HayWagon");
-			Type("tap GUI/GameModeToggle", "wait 3", "tap World/Vehicles/Locomotive", "wait 1");
+			Type("tap GUI/GameModeToggle", "wait 5", "tap World/Vehicles/Locomotive", "wait 1");
 			Assert.Equal(MotionState.stopped, train.GetMotionState());
 			Type("drag World/Vehicles/Locomotive/HayWagon World/Parts/Cow", "wait 0.5");
 			Assert.Same(cow, fed);
@@ -136,6 +136,11 @@ public class WorldTests : GameTest
 		Assert.True(WaitFor(() => tree.CargoContainer.HasCargo(), 6));
 		Assert.True(WaitFor(() => Engine.FindPath("GUI/Gift(Clone)") != null, 8));
 		Assert.Equal(2, JoyManager.Instance.CurrentLevel);
+		// Each star rings at a higher pitch; the level up sounds
+		float[] stars = AudioManager.Instance.GetComponentsInChildren<AudioSource>().Where(s => s.LastPlayed != null && s.LastPlayed.name == "star")
+			.Select(s => s.pitch).ToArray();
+		Assert.True(stars.Length > 1 && stars.Max() > stars.Min());
+		Assert.Equal("levelUp", AudioManager.Instance.sfx.LastPlayed.name);
 		PartDataUserMod giraffe = Assert.Single(UserProfileManager.ActiveProfile.partMods);
 		Assert.Equal("Giraffe", giraffe.partPrefabName);
 		Assert.True(giraffe.isUnlocked);

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine): the player loop (life cycle messages, coroutines, Invoke,
-// Destroy at the end of the frame), scenes, Time, Application, Screen, PlayerPrefs and keyboard input.
+// Destroy at the end of the frame), scenes, Time (the fixed step inside FixedUpdate), Application, Screen,
+// PlayerPrefs (written when the app quits) and keyboard input.
 // Engine is the stand-in's own machinery: the host (example/) steps frames and loads scenes through it.
 using System;
 using System.Collections;
@@ -213,6 +214,8 @@ namespace UnityEngine
 		public static void Step()
 		{
 			fixedAccumulator += Time.deltaTime;
+			// As in Unity, Time.deltaTime is the fixed step inside the fixed updates.
+			Time.inFixedStep = true;
 			while (fixedAccumulator >= Time.fixedDeltaTime - 1e-6f)
 			{
 				fixedAccumulator -= Time.fixedDeltaTime;
@@ -220,6 +223,7 @@ namespace UnityEngine
 				Physics.Simulate();
 				Resume(co => co.waiting is WaitForFixedUpdate);
 			}
+			Time.inFixedStep = false;
 
 			SendUpdate("Update");
 			Resume(co => (co.waiting == null && co.frame < FrameCount) || (co.waiting is WaitForSeconds && ((WaitForSeconds)co.waiting).until <= Time.time)
@@ -236,6 +240,13 @@ namespace UnityEngine
 			if (pendingScene != null) LoadPendingScene();
 			Time.Advance();
 			FrameCount++;
+		}
+
+		/// <summary>The app quits: OnApplicationQuit to every script, then the PlayerPrefs are written, as Unity does.</summary>
+		public static void Quit()
+		{
+			Send("OnApplicationQuit");
+			PlayerPrefs.Save();
 		}
 
 		/// <summary>Steps frames for the given seconds of game time.</summary>
@@ -410,13 +421,14 @@ namespace UnityEngine
 
 	public static class Time
 	{
-		static float now;
-		public static float deltaTime { get; private set; }
+		static float now, frameDeltaTime;
+		internal static bool inFixedStep;
+		public static float deltaTime { get { return inFixedStep ? fixedDeltaTime : frameDeltaTime; } }
 		public static float smoothDeltaTime { get { return deltaTime; } }
 		public static float fixedDeltaTime { get; set; }
 		public static float time { get { return now; } }
-		internal static void Reset() { now = 0; deltaTime = 1f / 30f; fixedDeltaTime = 0.02f; }
-		internal static void Advance() { now += deltaTime; }
+		internal static void Reset() { now = 0; frameDeltaTime = 1f / 30f; fixedDeltaTime = 0.02f; inFixedStep = false; }
+		internal static void Advance() { now += frameDeltaTime; }
 		static Time() { Reset(); }
 	}
 
