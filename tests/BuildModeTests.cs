@@ -86,7 +86,13 @@ public class BuildModeTests : GameTest
 		Type("tap GUI/HomeButton", "wait 2", "tap Canvas/LevelSelect/Levels/SavedWorld(Clone)#1/Group/Play", "wait 2");
 		Part[] loaded = Parts();
 		Assert.Equal(new[] { "RailStraight", "RailStraight", "RailCurveFlipped" }, loaded.Select(p => p.name));
+		Assert.Equal("7", Counter(Rails + "RailCurve"));
 		Assert.Same(loaded[0].snapPoints[1], loaded[2].snapPoints[0].ConnectedSnapPoint);
+
+		// A new world counts none of them
+		Type("tap GUI/HomeButton", "wait 2", "tap Canvas/LevelSelect/ScrollRight", "wait 1", "tap Canvas/LevelSelect/Levels/CreateWorld(Clone)/Group/Play", "wait 2");
+		Assert.Empty(Parts());
+		Assert.Equal("8", Counter(Rails + "RailCurve"));
 	}
 
 	[Fact]

@@ -31,6 +31,8 @@ public class TrainTests : GameTest
 		Assert.Equal(new Vector3(-1.5f, 0, -1.8f), Round(train.Transform.position));
 		Type("tap GUI/GameModeToggle", "wait 1");
 		Assert.True(train.Transform.position.x < -1.9f);
+		Part rail = Engine.FindPath("World/Parts/RailStraight#2").GetComponent<Part>();
+		Assert.True(WaitFor(() => !rail.IsInteractionBlocked, 4));
 	}
 
 	static Vector3 Round(Vector3 v)
@@ -82,6 +84,25 @@ public class TrainTests : GameTest
 			GameEventManager.onTrainStopsAtVehicleDockingSpot -= stopped;
 			GameEventManager.onTrainLeavesVehicleDockingSpot -= left;
 		}
+	}
+
+	[Fact]
+	public void P3_ATrainDrivenWithTheThrottlePassesStationsAndDocksWhereThePlayerStopsIt()
+	{
+		PathingAI train = TrainOnLoop(true);
+		VehicleDockingSpot station = Engine.FindPath("World/Parts/Station").GetComponent<VehicleDockingSpot>();
+		Type("tap GUI/GameModeToggle", "wait 0.5", "tap World/Vehicles/Locomotive", "drag GUI/VehicleHUD/Throttle 412 84 2");
+		Assert.True(train.IsPlayerControlling);
+		Assert.True(WaitFor(() => train.Transform.position.z < -1, 10));
+		Assert.Null(station.DockedVehicle);
+		Assert.Equal(0.5f, train.CurrentSpeed);
+
+		Assert.True(WaitFor(() => train.Transform.position.x < -2.9f && train.Transform.position.z < 0.5f, 20));
+		Type("drag GUI/VehicleHUD/Throttle 380 84 2", "wait 1");
+		Assert.Same(train.Vehicle, station.DockedVehicle);
+
+		Type("tap World/Vehicles/Locomotive");
+		Assert.False(train.IsPlayerControlling);
 	}
 
 	[Fact]
@@ -159,7 +180,7 @@ public class TrainTests : GameTest
 		MakeTrain("PassengerWagon", "PassengerWagon");
 		Type("drag GUI/TrainSetButton/Locomotive " + At(-3, 2) + " 30");
 		Assert.NotNull(Engine.FindPath("GUI/TrainSetButton/Locomotive"));
-		Assert.False(Engine.FindPath("World/Parts/RailStraight").GetComponent<Part>().IsInteractionBlocked);
+		Assert.False(Engine.FindPath("World/Parts/RailStraight#1").GetComponent<Part>().IsInteractionBlocked);
 	}
 
 	[Fact]

@@ -82,8 +82,9 @@ public class TutorialTests : GameTest
 	public void OnlyThePartTheStepPointsAtTakesInput()
 	{
 		OpenTutorial();
-		Type("tap World/Parts/Station", "wait 1");
+		Type("tap World/Parts/Station", "wait 1", "tap GUI/GameModeToggle");
 		Assert.Equal(CameraState.World, CameraManager.PlayCameraMover.CurrentCameraState);
+		Assert.True(GameController.InPlayMode);
 		Type("tap World/Vehicles/Locomotive", "wait 1");
 		Assert.Equal(CameraState.Third, CameraManager.PlayCameraMover.CurrentCameraState);
 

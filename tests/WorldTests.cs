@@ -69,7 +69,10 @@ public class WorldTests : GameTest
 		Part wagon = Engine.FindPath("World/Vehicles/Locomotive/PassengerWagon").GetComponent<Part>();
 		Assert.Same(wagon.CharacterContainer, boy.Character.Slot.CharacterContainer);
 		Assert.True(station.Part.CharacterContainer.IsEmpty());
-		Type("wait 6");
+		// The station in view keeps its train until Go
+		Type("wait 4");
+		Assert.NotNull(station.DockedVehicle);
+		Type("tap GUI/StationHUD/Go", "wait 3");
 		Assert.True(Vector3.Distance(wagon.Transform.position, boy.Transform.position) < 1.5f);
 		Assert.True(boy.Transform.position.x > -3.5f);
 	}
@@ -81,14 +84,18 @@ public class WorldTests : GameTest
 		Type("tap GUI/BuildModePartsMenu/Characters", "drag " + Characters + "Cow 600 300");
 		Part cow = Engine.FindPath("World/Parts/Cow").GetComponent<Part>();
 		Part fed = null;
+		ConsumableItemType picked = ConsumableItemType.None;
 		GameEventManager.PartHandler onFed = animal => fed = animal;
+		GameEventManager.ConsumableItemTypeHandler onPicked = item => picked = item;
 		GameEventManager.onFedAnimal += onFed;
+		GameEventManager.onPickedUpConsumableItemEvent += onPicked;
 		try
 		{
 			PathingAI train = TrainOnLine("HayWagon");
 			Type("tap GUI/GameModeToggle", "wait 5", "tap World/Vehicles/Locomotive", "wait 1");
 			Assert.Equal(MotionState.stopped, train.GetMotionState());
 			Type("drag World/Vehicles/Locomotive/HayWagon World/Parts/Cow", "wait 0.5");
+			Assert.Equal(ConsumableItemType.Hay, picked);
 			Assert.Same(cow, fed);
 			Part hayWagon = Engine.FindPath("World/Vehicles/Locomotive/HayWagon").GetComponent<Part>();
 			Assert.Single(Enumerable.Range(0, 2), i => hayWagon.CargoContainer.GetCargoInSlot(i) != null);
@@ -96,6 +103,7 @@ public class WorldTests : GameTest
 		finally
 		{
 			GameEventManager.onFedAnimal -= onFed;
+			GameEventManager.onPickedUpConsumableItemEvent -= onPicked;
 		}
 	}
 

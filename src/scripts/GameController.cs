@@ -30,6 +30,7 @@ public class GameController : MonoBehaviour
 		if (Tutorial.TutorialInProgress)
 		{
 			GeneralGUI.GameModeToggle.isOn = true;
+			GeneralGUI.GameModeToggle.interactable = false;
 		}
 	}
 

@@ -112,11 +112,12 @@ public class SaveLoadManager : MonoBehaviour {
 	static void AddAmountsFromPartListToDictionary(List<PartStateData> parts, ref Dictionary<string, PartAmountLevelMod> amountMods){
 		PartAmountLevelMod amountMod;
 		for (int i = 0; i < parts.Count; i++) {			
-			if (amountMods.ContainsKey (parts [i].partPrefabName)) {
-				amountMods [parts [i].partPrefabName].amountAdjustment--;
+			string partPrefabName = parts [i].partPrefabName.Replace ("Flipped", string.Empty);
+			if (amountMods.ContainsKey (partPrefabName)) {
+				amountMods [partPrefabName].amountAdjustment--;
 			} else {
 				amountMod = new PartAmountLevelMod ();
-				amountMod.partPrefabName = parts [i].partPrefabName;
+				amountMod.partPrefabName = partPrefabName;
 				amountMod.partCategoryName = parts [i].partPrefabFolder;
 				amountMod.amountAdjustment--;
 				amountMods.Add (amountMod.partPrefabName, amountMod);

@@ -37,6 +37,10 @@ public class VehicleHUD : HUD
 			landVehicle.Deactivate();
 			landVehicle = null;
 		}
+		if (train != null)
+		{
+			train.Vehicle.SetPlayerInControl(false);
+		}
 		train = null;
 		base.Deactivate(part);
 	}
@@ -47,10 +51,15 @@ public class VehicleHUD : HUD
 		{
 			landVehicle.SendInputToVehicle(reverseGear.isOn ? -1 : 1, gasPedal.isOn, steeringWheel.value);
 		}
-		// The throttle moved by the player sets the train's speed.
+		// The throttle moved by the player puts the train under the player's control and sets its speed.
 		if (train != null && throttle.value != lastThrottle)
 		{
 			lastThrottle = throttle.value;
+			if (!train.IsPlayerControlling)
+			{
+				train.TakeManualControl();
+				train.Vehicle.SetPlayerInControl(true);
+			}
 			train.RequestTargetSpeed(throttle.value);
 		}
 	}

@@ -673,6 +673,7 @@ public class PathingAI : AI
             Debug.Log("Flip");
 
             bool flipped = _currentFlip * _currentDir > 0;
+            part.CeaseAllBlocks();
 
             if (_followerAIs.Count > 0)
             {

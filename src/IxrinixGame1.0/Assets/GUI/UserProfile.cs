@@ -81,14 +81,14 @@ public class UserProfile
 	}
 
 	/// <summary>
-	/// The selected world: the player's saved file, the asset of the tutorial or a predefined level, or null for a new world.
+	/// The selected world: the player's saved file, the asset of the tutorial or a predefined level, or an empty world.
 	/// </summary>
 	public LevelData GetSelectedLevelData()
 	{
 		string levelName = GetSelectedLevelName();
 		if (levelName == null)
 		{
-			return null;
+			return new LevelData();
 		}
 		if (IsTutorial(selectedLevelIndex) || IsPredefinedLevel(selectedLevelIndex))
 		{

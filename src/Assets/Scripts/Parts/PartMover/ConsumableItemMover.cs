@@ -12,6 +12,11 @@ public class ConsumableItemMover : PartMover
         movableInTrainGarageMode = false;
     }
 
+    public override void OnPickUp( PointerEventData eventData )
+    {
+        GameEventManager.ThrowPickedUpConsumableItemEvent( part.ConsumableItem.itemType );
+    }
+
     public override void OnDrop( PointerEventData eventData )
 	{
         Ray ray = Camera.main.ScreenPointToRay( eventData.position );

@@ -884,6 +884,13 @@ public class Part : MonoBehaviour {
         _partInteractionHandler.CeaseAllBlocks();
     }
 
+    void Update()
+    {
+        // In focus while the play camera shows it
+        Vector3 screenPoint = GameController.InPlayMode ? CameraManager.Instance.playCamera.WorldToScreenPoint(transform.position) : Vector3.back;
+        IsInFocus = screenPoint.z > 0 && screenPoint.x >= 0 && screenPoint.x <= Screen.width && screenPoint.y >= 0 && screenPoint.y <= Screen.height;
+    }
+
     void OnDestroy()
     {
         if (initialized)

@@ -73,6 +73,10 @@ public class VehicleMover : PartMover
                                 if (ai is PathingAI)
                                 {
                                     success = (ai as PathingAI).AttachToPath(closestSnapPoint.CurrentPath, 0.5f, (ai as PathingAI).IsFlipped);
+                                    if (!success)
+                                    {
+                                        (ai as PathingAI).OnPickUp();
+                                    }
                                 }
                             }
 
