@@ -886,9 +886,10 @@ public class Part : MonoBehaviour {
 
     void Update()
     {
-        // In focus while the play camera shows it
-        Vector3 screenPoint = GameController.InPlayMode ? CameraManager.Instance.playCamera.WorldToScreenPoint(transform.position) : Vector3.back;
-        IsInFocus = screenPoint.z > 0 && screenPoint.x >= 0 && screenPoint.x <= Screen.width && screenPoint.y >= 0 && screenPoint.y <= Screen.height;
+        // In focus while, in play mode, the play camera shows it
+        Vector3 screenPoint = CameraManager.Instance.playCamera.WorldToScreenPoint(transform.position);
+        IsInFocus = GameController.InPlayMode && screenPoint.z > 0 && screenPoint.x >= 0 && screenPoint.x <= Screen.width
+            && screenPoint.y >= 0 && screenPoint.y <= Screen.height;
     }
 
     void OnDestroy()
