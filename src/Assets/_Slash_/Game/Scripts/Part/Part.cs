@@ -887,9 +887,13 @@ public class Part : MonoBehaviour {
     void Update()
     {
         // In focus while, in play mode, the play camera shows it
+        if (!GameController.InPlayMode)
+        {
+            IsInFocus = false;
+            return;
+        }
         Vector3 screenPoint = CameraManager.Instance.playCamera.WorldToScreenPoint(transform.position);
-        IsInFocus = GameController.InPlayMode && screenPoint.z > 0 && screenPoint.x >= 0 && screenPoint.x <= Screen.width
-            && screenPoint.y >= 0 && screenPoint.y <= Screen.height;
+        IsInFocus = screenPoint.z > 0 && screenPoint.x >= 0 && screenPoint.x <= Screen.width && screenPoint.y >= 0 && screenPoint.y <= Screen.height;
     }
 
     void OnDestroy()
