@@ -67,6 +67,26 @@ public class BuildModeTests : GameTest
 	}
 
 	[Fact]
+	public void B5_ALaidCarMovesToAnotherRoadGoesBackOffTheRoadsAndKeepsItsPlace()
+	{
+		OpenNewWorld();
+		string roads = "GUI/BuildModePartsMenu/Roads/ButtonPanel(Clone)/";
+		Type("tap GUI/BuildModePartsMenu/Roads", "drag " + roads + "Road 358 384", "drag " + roads + "Road 358 531",
+			"drag " + roads + "Car 358 384 30", "drag World/Parts/Car 358 531 30");
+		Transform car = Engine.FindPath("World/Parts/Car").transform;
+		Assert.True(car.position.z > 3, "car at " + car.position);
+
+		Vector3 laid = car.position;
+		Type("drag World/Parts/Car 150 200 30");
+		Assert.Equal(laid, car.position);
+
+		Type("tap GUI/HomeButton", "wait 2", "tap Canvas/LevelSelect/Levels/SavedWorld(Clone)#1/Group/Play", "wait 2");
+		Assert.Equal(laid, Engine.FindPath("World/Parts/Car").transform.position);
+		Type("tap GUI/GameModeToggle", "wait 1", "tap World/Parts/Car", "tap GUI/VehicleHUD/Gas", "wait 1");
+		Assert.True(Engine.FindPath("World/Parts/Car/Wheels/WheelFL").GetComponent<WheelCollider>().motorTorque > 0);
+	}
+
+	[Fact]
 	public void B6_RailsSnapEndToEndTurnOnATapAndStayConnectedAfterSaving()
 	{
 		OpenNewWorld();

@@ -14,7 +14,7 @@ public class VehicleMover : PartMover
 
     public override void OnPickUp(PointerEventData eventData)
     {
-        if (GameController.InBuildMode && TrainSetManager.IsPartOfSet(part))
+        if (GameController.InBuildMode && TrainSetManager.IsPartOfSet(part) && part.IsMotorizedVehicle)
         {
             part.Transform.parent = GameController.VehiclesGroup;
             part.Transform.localScale = Vector3.one;
