@@ -70,9 +70,8 @@ public class BuildModeTests : GameTest
 	public void B5_ALaidCarMovesToAnotherRoadGoesBackOffTheRoadsAndKeepsItsPlace()
 	{
 		OpenNewWorld();
-		string roads = "GUI/BuildModePartsMenu/Roads/ButtonPanel(Clone)/";
-		Type("tap GUI/BuildModePartsMenu/Roads", "drag " + roads + "Road 358 384", "drag " + roads + "Road 358 531",
-			"drag " + roads + "Car 358 384 30", "drag World/Parts/Car 358 531 30");
+		Type("tap GUI/BuildModePartsMenu/Roads", "drag " + Roads + "Road 358 384", "drag " + Roads + "Road 358 531",
+			"drag " + Roads + "Car 358 384 30", "drag World/Parts/Car 358 531 30");
 		Transform car = Engine.FindPath("World/Parts/Car").transform;
 		Assert.True(car.position.z > 3, "car at " + car.position);
 

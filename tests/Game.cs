@@ -50,6 +50,8 @@ public abstract class GameTest : IDisposable
 
 	protected const string Rails = "GUI/BuildModePartsMenu/Rails/ButtonPanel(Clone)/";
 	protected const string Vehicles = "GUI/TrainStallPartsMenu/Vehicles/ButtonPanel(Clone)/";
+	protected const string Roads = "GUI/BuildModePartsMenu/Roads/ButtonPanel(Clone)/";
+	protected const string Scenery = "GUI/BuildModePartsMenu/Scenery/ButtonPanel(Clone)/";
 
 	/// <summary>The build camera's screen point of a world point on the ground (before the camera moves).</summary>
 	protected static string At(float x, float z)

@@ -9,8 +9,6 @@ using Xunit;
 
 public class ServicesTests : GameTest
 {
-	const string Scenery = "GUI/BuildModePartsMenu/Scenery/ButtonPanel(Clone)/";
-
 	// What the commands print.
 	string Printed(params string[] lines)
 	{

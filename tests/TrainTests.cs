@@ -152,9 +152,8 @@ public class TrainTests : GameTest
 	public void P10_TheHUDDrivesAndSteersTheCarAndATapTurnsTheCrossingBeams()
 	{
 		OpenNewWorld();
-		string roads = "GUI/BuildModePartsMenu/Roads/ButtonPanel(Clone)/";
-		Type("tap GUI/BuildModePartsMenu/Roads", "drag " + roads + "Road 600 384", "drag " + roads + "RoadCrossing 600 461",
-			"drag " + roads + "Car 600 384 30", "tap GUI/GameModeToggle", "wait 1", "tap World/Parts/Car", "wait 1");
+		Type("tap GUI/BuildModePartsMenu/Roads", "drag " + Roads + "Road 600 384", "drag " + Roads + "RoadCrossing 600 461",
+			"drag " + Roads + "Car 600 384 30", "tap GUI/GameModeToggle", "wait 1", "tap World/Parts/Car", "wait 1");
 		WheelCollider wheel = Engine.FindPath("World/Parts/Car/Wheels/WheelFL").GetComponent<WheelCollider>();
 		Assert.Equal(0f, wheel.motorTorque);
 
@@ -187,7 +186,7 @@ public class TrainTests : GameTest
 	public void ATrainStopsBeforeAVehicleOnItsRails()
 	{
 		PathingAI train = TrainOnLoop();
-		Type("tap GUI/BuildModePartsMenu/Roads", "drag GUI/BuildModePartsMenu/Roads/ButtonPanel(Clone)/Car " + At(-3, 1) + " 30");
+		Type("tap GUI/BuildModePartsMenu/Roads", "drag " + Roads + "Car " + At(-3, 1) + " 30");
 		Vector3 car = Engine.FindPath("World/Parts/Car").transform.position;
 		Assert.Equal(-3f, car.x, 0);
 		Type("tap GUI/GameModeToggle", "wait 6");

@@ -7,7 +7,6 @@ using Xunit;
 public class WorldTests : GameTest
 {
 	const string Characters = "GUI/BuildModePartsMenu/Characters/ButtonPanel(Clone)/";
-	const string Scenery = "GUI/BuildModePartsMenu/Scenery/ButtonPanel(Clone)/";
 
 	// A straight line of rails from z = -1 to z = 7 at x = -3, with a locomotive and the given wagons on it,
 	// running towards the end (where it stops).
