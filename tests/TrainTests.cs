@@ -35,6 +35,20 @@ public class TrainTests : GameTest
 		Assert.True(WaitFor(() => !rail.IsInteractionBlocked, 4));
 	}
 
+	// Each physics step, how far the locomotive went against how far it says it went (docking counts on the latter).
+	class StepProbe : MonoBehaviour
+	{
+		public PathingAI train;
+		public float worstMiscount;
+		Vector3 last;
+
+		void FixedUpdate()
+		{
+			if (GameController.InPlayMode) worstMiscount = Mathf.Max(worstMiscount, Mathf.Abs(Vector3.Distance(last, train.Transform.position) - train.TravelDistance));
+			last = train.Transform.position;
+		}
+	}
+
 	static Vector3 Round(Vector3 v)
 	{
 		return new Vector3(Mathf.Round(v.x * 10) / 10, Mathf.Round(v.y * 10) / 10, Mathf.Round(v.z * 10) / 10);
@@ -44,6 +58,8 @@ public class TrainTests : GameTest
 	public void P2_TheTrainRunsRoundTakesTheSwitchAsSetAndStopsBeforeTheTrackEnd()
 	{
 		PathingAI train = TrainOnLoop();
+		StepProbe probe = train.gameObject.AddComponent<StepProbe>();
+		probe.train = train;
 		Type("tap GUI/GameModeToggle");
 		Assert.True(WaitFor(() => train.Transform.position.x < -2.95f, 10));
 		Assert.True(WaitFor(() => train.Transform.position.x > -1.05f && train.Transform.position.z > 2, 10));
@@ -52,6 +68,8 @@ public class TrainTests : GameTest
 		Assert.Equal(new Vector3(0, 0, 0), Round(train.Transform.position));
 		Assert.Equal(MotionState.stopped, train.GetMotionState());
 		Assert.Equal(90f, train.Transform.eulerAngles.y, 1);
+		// From one rail onto the next too
+		Assert.True(probe.worstMiscount < 0.001f, "a step went " + probe.worstMiscount + " more or less than counted");
 	}
 
 	[Fact]

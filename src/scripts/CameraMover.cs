@@ -471,7 +471,7 @@ public class CameraMover : MonoBehaviour, IPointerClickHandler, IBeginDragHandle
             float distanceBetweenPlayerAndHit = Vector3.Distance(hitPoint, point);
             Vector3 normalizedWithDist = normalizedDirectionBetweenPlayerAndHit * distanceBetweenPlayerAndHit;
             this._cameraOffset += normalizedWithDist;
-            this._toPosition += this._cameraOffset;
+            this._toPosition += normalizedWithDist;
         }
     }
 

@@ -19,6 +19,6 @@ public class CameraScroll : MonoBehaviour
         pos.x -= v2Multiplier; //half of the size of the plane on x-axis
         pos.y -= v2Multiplier; //half of the size of the plane on y-axis
 
-        objectToScroll.localPosition = new Vector3(pos.x, objectToScroll.position.y, pos.y);
+        objectToScroll.localPosition = new Vector3(pos.x, objectToScroll.localPosition.y, pos.y);
     }
 }

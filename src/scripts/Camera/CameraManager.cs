@@ -100,6 +100,7 @@ public class CameraManager : MonoBehaviour
 
                     _trainStallCameraGameObject.SetActive(true);
                     _buildCameraGameObject.SetActive(false);
+                    _playCameraMover.DeactivateCamera();
                     break;
             }
 

@@ -71,6 +71,8 @@ public class JoyMeter : MonoBehaviour
 	
 	void OnDisable()
 	{
+		if(_joyMeterRoutine != null)
+			StopCoroutine(_joyMeterRoutine);
 		_joyMeterRoutine = null;
 	}
 	

@@ -402,7 +402,7 @@ public class PathingAI : AI
 
         if (_elapsedTime < 0.0f || _elapsedTime > 1.0f)
         {
-            float newDist = (rightHandedDelta - overlapCounter) * _currentPath.curve.GeneratedLength;
+            float newDist = rightHandedDelta * _currentPath.curve.GeneratedLength - overlapCounter;
             _travelDistance = newDist;
 
             UpdateForwardHistory(_currentPath);
@@ -415,7 +415,7 @@ public class PathingAI : AI
 
             _currentDir = _currentSpeed < 0 ? -1 : 1;
 
-            _elapsedTime = 0.0f;
+            _elapsedTime = overlapCounter / _currentPath.curve.GeneratedLength;
 
             float overlapDist = _elapsedTime * _currentPath.curve.GeneratedLength;
             _travelDistance += overlapDist;

@@ -161,7 +161,7 @@ public class PathingCollisionHelper : MonoBehaviour
 				currentPoint = checkFromPathCurve.GetRayPoint(index) + _pathCheckHeight;
 				nextPoint = checkFromPathCurve.GetRayPoint(index+heading) + _pathCheckHeight;
 
-				int segmentIndex = Mathf.Max(index-1, 0);
+				int segmentIndex = heading > 0 ? index : Mathf.Max(index-1, 0);
 				float minRemainingClearPathDistance = distanceToCheck - checkedDistance;
 				float segmentDistance = checkFromPathCurve.RaycastDistance[segmentIndex];
 				float actualCheckDistance = minRemainingClearPathDistance < segmentDistance ? minRemainingClearPathDistance : segmentDistance;
@@ -313,7 +313,7 @@ public class PathingCollisionHelper : MonoBehaviour
 			
 			if (!hasDetectedCollision && checkedDistanceForPlacement < distanceToCheck)
 			{ // Check the rest of the current spline
-				for (int index = startPosition; index != endPosition; index+=heading)
+				for (int index = startPosition + heading; index != endPosition; index+=heading)
 				{ // start at current position and end at final position. (heading can be used as a +1/-1 here)
 					if (index <= 0 || index >= checkFromPathCurve.RaycastPath.Length)
 					{

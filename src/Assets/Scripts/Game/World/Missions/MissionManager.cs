@@ -196,7 +196,7 @@ public class MissionManager : MonoBehaviour {
 					
 					newMission.AssignTo (target);
 					currentMissions.Add (newMission);
-
+					return;
 				} else {
 					// Not a valid combination, enqueue the part we just dequeued so we can check it in the next mission
 					missionTargetQueue.Enqueue(target);

@@ -40,7 +40,8 @@ public class RideTrainMission : Mission {
 				Vehicle slotVehicle = missionTarget.Character.Slot.CharacterContainer.Part.Vehicle;
 				if(slotVehicle == train || TrainSetManager.ArePartOfSameSet(slotVehicle.Part, train.Part)){
 					Debug.Log("Mission completed! Train is leaving station!");
-					GameEventManager.ThrowMissionCompleteEvent (this);
+					GameEventManager.onTrainLeavesVehicleDockingSpot -= HandleOnTrainLeavesStation;
+					OnMissionComplete ();
 					bool updateSatisfaction = true;
 					missionTarget.Character.ExpressJoy(true, updateSatisfaction);
 					ShowMissionBubble(false);

@@ -260,7 +260,7 @@ public class LandVehicle : Vehicle
         }
 
         var current = CameraManager.PlayCameraMover.CurrentView;
-        if (current == null || (current != null && current.Hud is VehicleHUD && (VehicleHUD)current.Hud != this && !current.Hud.IsVisible()))
+        if (current == null || (current != null && current.Hud is VehicleHUD && current.Part != part && !current.Hud.IsVisible()))
         {
             engineOffSnapshot.TransitionTo(engineOffFadeTime);
             yield return new WaitForSeconds(engineOffFadeTime);
@@ -275,7 +275,7 @@ public class LandVehicle : Vehicle
         if (engineRunningAudioSource != null)
         {
             float sinVal = Mathf.Sin(Time.time) * 0.025f;
-            engineRunningAudioSource.pitch = 0.9f + ((_currentSquaredSpeed < 0f) ? -_currentSquaredSpeed : _currentSquaredSpeed) * 0.1f;
+            engineRunningAudioSource.pitch = 0.9f + ((_currentSquaredSpeed < 0f) ? -_currentSquaredSpeed : _currentSquaredSpeed) * _squaredMaxVelocityDivisor * 0.1f;
             engineRunningAudioSource.pitch += sinVal;
         }
     }

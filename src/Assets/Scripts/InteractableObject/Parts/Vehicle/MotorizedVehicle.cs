@@ -7,8 +7,8 @@ public class MotorizedVehicle : Vehicle
     private PathingAI _pathingAI;
 
 
-    private Vector3[] pickupPositions;
-    private Quaternion[] pickupRotations;
+    private Vector3[] pickupPositions = new Vector3[0];
+    private Quaternion[] pickupRotations = new Quaternion[0];
 
     public ParticleSystem steamParticleBurst;
 
