@@ -115,6 +115,19 @@ public class BuildModeTests : GameTest
 	}
 
 	[Fact]
+	public void B6_ATapTurnsARailPastTheStepsWhereItWouldOverlapAndARailDroppedPastTheEdgeStaysInside()
+	{
+		OpenNewWorld();
+		Type("drag " + Rails + "RailCurve " + At(0, 0), "drag " + Rails + "RailStraight " + At(-1, 0), "tap World/Parts/RailCurve");
+		// A quarter and a half turn would lay the bend over the straight
+		Assert.Equal(270f, Engine.FindPath("World/Parts/RailCurve").transform.eulerAngles.y, 1);
+
+		// Panned to the far edge and dragged past it (world z = 21): the bend is laid just inside
+		Type("drag 512 700 512 100", "wait 2", "drag World/Parts/RailCurve 512 730 30");
+		Assert.Equal(20f, Engine.FindPath("World/Parts/RailCurve/Colliders/Box").GetComponent<Collider>().bounds.max.z, 2);
+	}
+
+	[Fact]
 	public void B7_WaterJoinsItsNeighboursAndGrassErasesIt()
 	{
 		OpenNewWorld();

@@ -39,17 +39,20 @@ public class WorldTests : GameTest
 		VehicleDockingSpot spot = crane.VehicleDockingSpot;
 		Assert.True(WaitFor(() => spot.DockedVehicle != null, 10));
 
-		// Take the crate, round to the platform (the crane's limit) and set it down there
+		// Take the crate and send the train on: the passenger wagon passing under the crane takes no cargo
 		Type("tap GUI/CraneHUD/Lift", "wait 1.5");
 		Assert.Equal("CargoSpot", crate.Transform.parent.name);
 		Assert.False(wagon.CargoContainer.HasCargo());
+		Type("tap GUI/CraneHUD/Go", "wait 1");
+		Assert.Null(spot.DockedVehicle);
+		Type("wait 0.5", "tap GUI/CraneHUD/Lift", "wait 1.5");
+		Assert.Equal("CargoSpot", crate.Transform.parent.name);
+
+		// Round to the platform (the crane's limit) and set it down there
 		Type("drag GUI/CraneHUD/Rotation 262 84", "wait 3", "drag GUI/CraneHUD/Rotation 362 104", "wait 0.5");
 		Assert.Equal(100f, TowerAngle(), 0);
 		Type("tap GUI/CraneHUD/Lift", "wait 1.5");
 		Assert.Same(crate, crane.CargoContainer.GetCargoInSlot(0));
-
-		Type("tap GUI/CraneHUD/Go", "wait 1");
-		Assert.Null(spot.DockedVehicle);
 	}
 
 	[Fact]

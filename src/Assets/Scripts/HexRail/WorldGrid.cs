@@ -205,10 +205,10 @@ public class WorldGrid : MonoBehaviour
 		if (instance != null)
 		{
 			// round to closest unit
-			float roundedX = instance.gridOrigin.x + (Mathf.Round(position.x / (instance.gridSize * gridSizeScale)));
-			float roundedZ = instance.gridOrigin.z + (Mathf.Round(position.z / (instance.gridSize * gridSizeScale)));
+			float roundedX = Mathf.Round((position.x - instance.gridOrigin.x) / (instance.gridSize * gridSizeScale));
+			float roundedZ = Mathf.Round((position.z - instance.gridOrigin.z) / (instance.gridSize * gridSizeScale));
 
-			outPosition = new Vector3(roundedX * instance.gridSize * gridSizeScale, instance.gridOrigin.y, roundedZ * instance.gridSize * gridSizeScale);
+			outPosition = instance.gridOrigin + new Vector3(roundedX * instance.gridSize * gridSizeScale, 0, roundedZ * instance.gridSize * gridSizeScale);
 
 			outPosition += new Vector3(offsetFromOrigin, 0, offsetFromOrigin);
 

@@ -163,7 +163,7 @@ public class SnapPointManager : MonoBehaviour
 
     public static bool AreSnapPointsInRange(SnapPoint point1, SnapPoint point2, float range)
     {
-        return (point1.FlatPosition - point2.FlatPosition).sqrMagnitude < range;
+        return (point1.FlatPosition - point2.FlatPosition).sqrMagnitude < range * range;
     }
 
     public static SnapPoint GetSnapPointInRangeOf(Vector3 fingerPosition, Part part, float range)
@@ -205,7 +205,7 @@ public class SnapPointManager : MonoBehaviour
         {
             if (!instance.freeSnapPoints[i].IsPartOf(snapPoint.Part))
             {
-                if ((snapPoint.FlatPosition - instance.freeSnapPoints[i].Position).sqrMagnitude < range)
+                if ((snapPoint.FlatPosition - instance.freeSnapPoints[i].FlatPosition).sqrMagnitude < range)
                 {
                     snapPoints.Add(instance.freeSnapPoints[i]);
                 }

@@ -16,6 +16,7 @@ IPointerDownHandler
 	protected bool movableInTrainGarageMode;
 	
 	protected int rotationStepIndex;
+	private float triedRotation;
 	protected float pickupDelay = 0.15f;
 
 	protected Transform mTransform;
@@ -192,7 +193,7 @@ IPointerDownHandler
 					break;
 
 				case GameState.TrainGarageMode:
-					if (movableInTrainGarageMode)
+					if (movableInTrainGarageMode && isPickedUp)
 					{
 						DropTrainGarageMode(eventData);
 					}
@@ -747,16 +748,19 @@ IPointerDownHandler
 			}
 			isPickedUp = true;
 			mTransform.Rotate(Vector3.up, part.rotationSteps[rotationStepIndex]);
+			triedRotation += part.rotationSteps[rotationStepIndex];
 			OnDrop(null);
 			isPickedUp = false;
 			rotationStepIndex = GetNextRotationStepIndex(rotationStepIndex);
 
-			if (part.DetectsCollision && part.CollisionDetector.GetNrofCollidingObjects() > 0)
+			// turn on until a step is free, at most once round
+			if (part.DetectsCollision && part.CollisionDetector.GetNrofCollidingObjects() > 0 && triedRotation < 360f)
 			{
 				return TryRotate();
 			}
 			else
 			{
+				triedRotation = 0f;
 				return true;
 			}
 		}

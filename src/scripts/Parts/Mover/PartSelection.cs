@@ -61,7 +61,7 @@ public class PartSelection: MonoBehaviour {
 			{
 				// 2D topdown camera will always show its view as first hit.
 				// 3D-likes topdown-camera has no guaranteed first hit (Raycast can hit backwards).
-				break;
+				continue;
 			}
 		}
 
@@ -94,7 +94,7 @@ public class PartSelection: MonoBehaviour {
 			else if (i == 0)
 			{
 				// 3D camera cannot guarantee that this is first hit.
-				break;
+				continue;
 			}
 		}
 		

@@ -44,6 +44,8 @@ public class TrackSwitch : PartComponent {
                 switchAnimator.SetBool(_flippedHash, switchBoolBeforeSwitching);
                 switchAnimator.SetTrigger(_turnHash);
             }
+            arrowAnimator.SetBool(_flippedHash, switchBoolBeforeSwitching);
+            arrowAnimator.SetTrigger(_turnHash);
         }
     }
 

@@ -35,7 +35,7 @@ public class CharacterMover : PartMover
 				GameEventManager.ThrowAddedCharacterToMovingVehicleEvent(part.Character, container.Vehicle);
 			}
 		}
-		else if (GameController.InPlayMode)
+		else if (GameController.InPlayMode && eventData != null)
 		{
 			// Set down on the ground under the finger, standing up
 			part.Transform.localScale = Vector3.one;
@@ -48,6 +48,7 @@ public class CharacterMover : PartMover
 	private Part GetContainerAt(Vector2 screenPosition)
 	{
 		RaycastHit[] hits = Physics.RaycastAll(Camera.main.ScreenPointToRay(screenPosition));
+		System.Array.Sort(hits, (a, b) => a.distance.CompareTo(b.distance));
 		for (int i = 0; i < hits.Length; i++)
 		{
 			Part hitPart = ReferenceManager.GetPart(hits[i].collider);

@@ -61,7 +61,7 @@ public class CraneSmall : Crane
 
 				if((targetPart.IsCharacterContainer && targetPart.CharacterContainer.IsEmpty()) || !targetPart.IsCharacterContainer)
 				{
-					if(targetPart.CargoContainer.TryAddCargo(_heldCargo.Part))
+					if(targetPart.IsCargoContainer && targetPart.CargoContainer.TryAddCargo(_heldCargo.Part))
 					{
 						_heldCargo = null;
 					}

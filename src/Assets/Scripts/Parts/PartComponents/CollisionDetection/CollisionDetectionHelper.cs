@@ -187,7 +187,7 @@ public class CollisionDetectionHelper : PartComponent
 
     private Vector3 DetermineForceToGridOffset( BoxCollider box, Vector3 correctionOffset )
     {
-        Vector3 boxOrigin = box.transform.position + box.center;
+        Vector3 boxOrigin = box.transform.TransformPoint( box.center );
         Quaternion boxRot = box.transform.rotation;
 
         Vector3 point;
@@ -311,7 +311,7 @@ public class CollisionDetectionHelper : PartComponent
     {
         Vector3[] corners = new Vector3[4];
 
-        Vector3 boxOrigin = box.transform.position + box.center;
+        Vector3 boxOrigin = box.transform.TransformPoint( box.center );
         Quaternion boxRot = box.transform.rotation;
 
         Vector3 corner;

@@ -178,7 +178,15 @@ public class Ghost : PartComponent
     public void RemoveGhostTrack()
     {
         if( ghostGameObject != null )
+        {
+            // the per-renderer material copies are not destroyed with the ghost
+            for( int i = 0; i < ghostRenderers.Length; i++ )
+            {
+                if( ghostRenderers[i] != null )
+                    Destroy( ghostRenderers[i].material );
+            }
             Destroy( ghostGameObject );
+        }
 
         ghostGameObject = null;
         ghostTransform = null;

@@ -12,6 +12,7 @@ public class ProximityReactor : Reactor
 	public UnityEvent onPartInRange;
 
 	private List<Part> partsInProximity = new List<Part>();
+	private List<Collider> collidersInProximity = new List<Collider>();
 
 	public List<Part> GetPartsInProximity()
 	{
@@ -22,18 +23,28 @@ public class ProximityReactor : Reactor
 	void OnTriggerEnter(Collider other)
 	{
 		Part otherPart = ReferenceManager.GetPart(other);
-		if (otherPart != null && otherPart != part && (reactToLayers & (1 << other.gameObject.layer)) != 0 && !partsInProximity.Contains(otherPart))
+		if (otherPart != null && otherPart != part && (reactToLayers & (1 << other.gameObject.layer)) != 0)
 		{
-			partsInProximity.Add(otherPart);
-			if (GameController.InPlayMode)
+			collidersInProximity.Add(other);
+			if (!partsInProximity.Contains(otherPart))
 			{
-				onPartInRange.Invoke();
+				partsInProximity.Add(otherPart);
+				if (GameController.InPlayMode)
+				{
+					onPartInRange.Invoke();
+				}
 			}
 		}
 	}
 
+	// A part stays in range while any of its colliders is inside
 	void OnTriggerExit(Collider other)
 	{
-		partsInProximity.Remove(ReferenceManager.GetPart(other));
+		collidersInProximity.Remove(other);
+		Part otherPart = ReferenceManager.GetPart(other);
+		if (!collidersInProximity.Exists(c => ReferenceManager.GetPart(c) == otherPart))
+		{
+			partsInProximity.Remove(otherPart);
+		}
 	}
 }
