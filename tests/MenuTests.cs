@@ -164,6 +164,9 @@ public class MenuTests : GameTest
 		Assert.True(anna.IsTutorial(0));
 		Assert.True(Icons()[0].isTutorial);
 		Assert.True(Active(Levels + "SavedWorld(Clone)/Group/TutorialSign"));
+		// Its trash buttons are gone for good: the delete-buttons setting leaves it alone
+		Type("key Escape", "tap Canvas/Settings/DeleteButtonsToggle", "tap Canvas/Profiles/Slot0", "wait 1");
+		Assert.Null(Engine.FindPath(Levels + "SavedWorld(Clone)/Group/Trash"));
 	}
 
 	[Fact]

@@ -75,8 +75,8 @@ public class AudioSourcePool : MonoBehaviour {
 		{
 			if (!_audioSources3D[i].isPlaying)
 			{
+				_followTransforms[i] = followTransform;
 				if (followTransform!=null) {
-					_followTransforms[i] = followTransform;
 					_audioSources3D[i].transform.position = followTransform.position;
 				}
 				resultAS = _audioSources3D[i];

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine): Object, GameObject, Component, Transform, MonoBehaviour and the
-// attributes the scripts carry. Objects compare equal to null once destroyed, as in Unity. Not Unity's code.
+// attributes the scripts carry. Objects compare equal to null once destroyed, and a destroyed GameObject's SetActive
+// throws MissingReferenceException, as in Unity. Not Unity's code.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -92,6 +93,7 @@ namespace UnityEngine
 
 		public void SetActive(bool value)
 		{
+			if (destroyed) throw new MissingReferenceException("The object of type 'GameObject' has been destroyed but you are still trying to access it.");
 			if (value == active) return;
 			bool was = activeInHierarchy;
 			if (!value && was) Engine.Deactivate(this);
@@ -165,6 +167,11 @@ namespace UnityEngine
 	public enum PrimitiveType { Cube = 3 }
 	public enum Space { World = 0, Self = 1 }
 
+	public class MissingReferenceException : Exception
+	{
+		public MissingReferenceException(string message) : base(message) { }
+	}
+
 	public class Component : Object
 	{
 		internal GameObject go;
@@ -204,6 +211,7 @@ namespace UnityEngine
 		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.stopped = true; }
 		public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutine(this, routine); }
 		public void Invoke(string methodName, float time) { Engine.Invoke(this, methodName, time); }
+		public void CancelInvoke(string methodName) { Engine.CancelInvoke(this, methodName); }
 	}
 
 	public partial class Transform : Component, IEnumerable

@@ -26,6 +26,14 @@ public class ShaderBuddyTint : MonoBehaviour {
 		}
 	}
 
+	void Update()
+	{
+		if (dynamic)
+		{
+			UpdatePropertBlock();
+		}
+	}
+
     void UpdatePropertBlock()
     {
         if (_materialPropertyBlock != null)

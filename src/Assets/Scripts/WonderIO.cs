@@ -52,7 +52,7 @@ public class WonderIO
             }
             catch (Exception e)
             {
-                e.ToString();
+                Debug.LogWarning(e.ToString());
             }
         }
     }

@@ -173,13 +173,22 @@ public class WorldScreenshot : MonoBehaviour
         int xOffset = 0;
         int yOffset = 0;
 
-        if (!Mathf.Approximately(ratio, currentRatio))
+        if (!Mathf.Approximately(ratio, currentRatio) && currentRatio > ratio)
         {
             int newWidth = (int)((float)height * ratio);
 
             xOffset = (width - newWidth) / 2;
 
             width = newWidth;
+        }
+        else if (!Mathf.Approximately(ratio, currentRatio))
+        {
+            // narrower than 4:3: the height is cropped instead
+            int newHeight = (int)((float)width / ratio);
+
+            yOffset = (height - newHeight) / 2;
+
+            height = newHeight;
         }
 
         return new Rect(xOffset, yOffset, width, height);

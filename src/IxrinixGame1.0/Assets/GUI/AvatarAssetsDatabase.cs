@@ -77,12 +77,12 @@ public class AvatarAssetsDatabase : ScriptableObject
 		if (index >= 0 && index < Instance.heads.Count) 
 		{
 			Sprite sprite = Resources.Load<Sprite>("GUI/Character2D/Heads/" + Instance.heads[index]);
-			if (sprite == null) sprite = DefaultHeadSprite();
+			if (sprite == null && index != 0) sprite = DefaultHeadSprite();
 			return sprite;
 		} 
 		else 
 		{
-			return DefaultHeadSprite();
+			return index != 0 ? DefaultHeadSprite() : null; // the default is index 0
 		}
 	}
 	
@@ -142,9 +142,11 @@ public class AvatarAssetsDatabase : ScriptableObject
 	{
 		if (index >= 0 && index < Instance.bodies.Count) 
 		{
-			return Resources.Load<BodySpriteCollection>("GUI/Character2D/BodySpriteCollections/" + Instance.bodies[index]);
+			BodySpriteCollection bsc = Resources.Load<BodySpriteCollection>("GUI/Character2D/BodySpriteCollections/" + Instance.bodies[index]);
+			if (bsc == null && index != 0) bsc = DefaultBodySpriteCollection(darkSkin);
+			return bsc;
 		} 
-		else if (index > 0 && index < Instance.bodies.Count + Instance.darkBodies.Count)
+		else if (index >= 0 && index < Instance.bodies.Count + Instance.darkBodies.Count)
 		{
 			index -= Instance.bodies.Count;
 			BodySpriteCollection bsc;
@@ -240,12 +242,12 @@ public class AvatarAssetsDatabase : ScriptableObject
 		if (index >= 0 && index < Instance.faces.Count) 
 		{
 			FaceSpriteCollection fsc = Resources.Load<FaceSpriteCollection>("GUI/Character2D/FaceSpriteCollections/" + Instance.faces[index]);
-			if (fsc == null) fsc = DefaultFaceSpriteCollection();
+			if (fsc == null && index != 0) fsc = DefaultFaceSpriteCollection();
 			return fsc;
 		} 
 		else 
 		{
-			return DefaultFaceSpriteCollection();
+			return index != 0 ? DefaultFaceSpriteCollection() : null; // the default is index 0
 		}
 	}
 	

@@ -36,6 +36,7 @@ public class AvatarPortrait : MonoBehaviour
 			
 			if (userProfile.HascompletedTutorial)
 			{
+				medal.SetActive(true);
 				if (isEditButton && !userProfile.HasBeenAwardedMedal)
 				{
 					AwardMedal(userProfile);

@@ -158,6 +158,10 @@ public class ProfileEditor : MonoBehaviour
 		
 		ShowEditNamePannedView(false);
 		
+		if (keyboard.wasCanceled)
+		{
+			avatarPortrait.userNameText.text = profileToEdit.userName;
+		}
 		profileToEdit.userName = avatarPortrait.userNameText.text;
 		typeRoutine = null;
 	}

@@ -26,6 +26,7 @@ public class FPS : MonoBehaviour
 
 		if (Time.time >= nextUpdateTime)
 		{
+			SetCounterText(frameCount);
 			frameCount = 0;
 			nextUpdateTime += 1;
 		}

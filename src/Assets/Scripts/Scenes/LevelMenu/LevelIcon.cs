@@ -72,6 +72,11 @@ public class LevelIcon : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDra
 	{
 		isTutorial = true;
 
+		if (isListeningToTrashSettingsEvent)
+		{
+			IxrinixSettingsWindow.onToggledDeleteButtonsVisible -= HandleToggledTrashSettingsEvent;
+			isListeningToTrashSettingsEvent = false;
+		}
 		Destroy( trashButton.gameObject );
 		Destroy( disabledTrashButton.gameObject );
 		hasLoadedScreenshot = false;

@@ -172,6 +172,7 @@ public class SavedLevelsMenu : MonoBehaviour
 					
 					iTween.MoveTo(savedLevels[i].gameObject, hash);
 				}
+				OnMovedFocus(0);
 			}
 		}
 	}

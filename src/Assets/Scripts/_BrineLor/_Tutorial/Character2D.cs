@@ -36,6 +36,7 @@ public class Character2D : MonoBehaviour
 
 	public void ShowSpeechBubble(string content)
 	{
+		CancelInvoke("HideSpeechBubbleKeepingContent");
 		HideSpeechBubble(true);
 		Instantiate(Resources.Load("GUI/TutorialBubbles/" + content), speechBubbleContentGroup, false);
 		speechBubble.SetActive(true);
