@@ -158,12 +158,12 @@ public class AvatarAssetsDatabase : ScriptableObject
 			{
 				bsc = Resources.Load<BodySpriteCollection>("GUI/Character2D/BodySpriteCollections/" + Instance.lightBodies[index]);
 			}
-			if (bsc == null) bsc = DefaultBodySpriteCollection(darkSkin);
+			if (bsc == null && Instance.bodies.Count + index != 0) bsc = DefaultBodySpriteCollection(darkSkin);
 			return bsc;
 		}
 		else
 		{
-			return DefaultBodySpriteCollection(darkSkin);
+			return index != 0 ? DefaultBodySpriteCollection(darkSkin) : null; // the default is index 0
 		}
 	}
 	
