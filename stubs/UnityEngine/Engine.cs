@@ -17,7 +17,6 @@ namespace UnityEngine
 		internal static readonly HashSet<GameObject> persistent = new HashSet<GameObject>();
 		static readonly List<Coroutine> coroutines = new List<Coroutine>();
 		static readonly List<KeyValuePair<float, Action>> timed = new List<KeyValuePair<float, Action>>();
-		static readonly Dictionary<Action, KeyValuePair<MonoBehaviour, string>> invokes = new Dictionary<Action, KeyValuePair<MonoBehaviour, string>>();
 		static readonly List<Object> destroyQueue = new List<Object>();
 		static float fixedAccumulator;
 		static string pendingScene;
@@ -47,7 +46,7 @@ namespace UnityEngine
 		public static void Reset()
 		{
 			foreach (GameObject r in roots.ToList()) DestroyNow(r);
-			roots.Clear(); persistent.Clear(); coroutines.Clear(); timed.Clear(); invokes.Clear(); destroyQueue.Clear();
+			roots.Clear(); persistent.Clear(); coroutines.Clear(); timed.Clear(); destroyQueue.Clear();
 			pendingScene = null; pendingOperation = null; ActiveScene = null; fixedAccumulator = 0; Exceptions.Clear();
 			Time.Reset(); Input.Reset(); Resources.ClearCache(); PlayerPrefs.Forget(); EventSystems.EventSystem.current = null;
 			Random.rng = new System.Random(1); // every start rolls the same dice
@@ -308,20 +307,20 @@ namespace UnityEngine
 			}
 		}
 
+		// An Invoke waiting in the timers: the timer's action is its Run, so CancelInvoke finds it there.
+		class Invocation
+		{
+			internal MonoBehaviour mb;
+			internal string method;
+			internal void Run() { if (!Object.IsNull(mb)) Call(mb, method, null); }
+		}
 		internal static void Invoke(MonoBehaviour mb, string method, float delay)
 		{
-			Action call = null;
-			call = () => { invokes.Remove(call); if (!Object.IsNull(mb)) Call(mb, method, null); };
-			invokes[call] = new KeyValuePair<MonoBehaviour, string>(mb, method);
-			After(delay, call);
+			After(delay, new Invocation { mb = mb, method = method }.Run);
 		}
 		internal static void CancelInvoke(MonoBehaviour mb, string method)
 		{
-			foreach (Action call in invokes.Where(i => ReferenceEquals(i.Value.Key, mb) && i.Value.Value == method).Select(i => i.Key).ToList())
-			{
-				invokes.Remove(call);
-				timed.RemoveAll(t => t.Value == call);
-			}
+			timed.RemoveAll(t => t.Value.Target is Invocation && ReferenceEquals(((Invocation)t.Value.Target).mb, mb) && ((Invocation)t.Value.Target).method == method);
 		}
 		/// <summary>Runs an action after a delay in game time (the stand-in's own timers).</summary>
 		public static void After(float delay, Action action) { timed.Add(new KeyValuePair<float, Action>(Time.time + delay, action)); }
