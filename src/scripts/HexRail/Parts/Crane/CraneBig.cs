@@ -47,7 +47,7 @@ public class CraneBig : Crane
 			// look for vehicle below first
 			if (Physics.Raycast(magnet.position, Vector3.down, out hit2, 2, Layers.allVehiclesMask))
 			{
-				Part targetPart = ColliderExtension.Part(hit2.collider);
+				Part targetPart = hit2.collider.Part();
 
 				if (targetPart.IsCargoContainer)
 				{
@@ -63,7 +63,7 @@ public class CraneBig : Crane
 			// look for other cargoContainers below
 			else if (Physics.Raycast(magnet.position, Vector3.down, out hit2, 1, Layers.buildModeMask))
 			{
-				Part targetPart = ColliderExtension.Part(hit2.collider);
+				Part targetPart = hit2.collider.Part();
 				int indexOfSlot;
 			
 				if (targetPart.IsCargoContainer && IsPointInDistanceOfCargoSlot(magnet.position, targetPart.CargoContainer, out indexOfSlot))
@@ -79,7 +79,7 @@ public class CraneBig : Crane
 		{
 			if (Physics.Raycast(magnet.position, Vector3.down, out hit2, 2, Layers.cargoMask))
 			{
-				Part targetPart = ColliderExtension.Part(hit2.collider);
+				Part targetPart = hit2.collider.Part();
 
 				if (targetPart.IsCargo)
 				{

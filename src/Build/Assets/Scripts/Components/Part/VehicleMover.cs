@@ -72,7 +72,7 @@ public class VehicleMover : PartMover
                                 AI ai = part.Vehicle.AI;
                                 if (ai is PathingAI)
                                 {
-                                    success = (ai as PathingAI).AttachToPath(closestSnapPoint.CurrentPath, 0.5f, (ai as PathingAI).IsFlipped);
+                                    success = (ai as PathingAI).AttachToPath(closestSnapPoint.CurrentPath, PathingAI.START_AT_PERCENT, (ai as PathingAI).IsFlipped);
                                     if (!success)
                                     {
                                         (ai as PathingAI).OnPickUp();
