@@ -65,11 +65,11 @@ public class TrainGarage : MonoBehaviour {
 	}
 
 	private void SetButtonsAndSemaphore() {
-		bool b = SetHasLocomotive();
+		bool hasLocomotive = SetHasLocomotive();
 
-		semaphore.SetBool("green", b);
-		exitTrainButtonDisabled.gameObject.SetActive(!b);
-		exitTrainButtonEnabled.gameObject.SetActive(b);
+		semaphore.SetBool("green", hasLocomotive);
+		exitTrainButtonDisabled.gameObject.SetActive(!hasLocomotive);
+		exitTrainButtonEnabled.gameObject.SetActive(hasLocomotive);
 	}
 
 	private void PositionSetGroupAndBackground() {
@@ -180,8 +180,7 @@ public class TrainGarage : MonoBehaviour {
 	}
 
 	private bool IsInManipulationArea(Vector2 fingerPosition) {
-		RaycastHit[] hits;
-		hits = Physics.RaycastAll(CameraManager.GetCameraMatchingCameraType(CameraType.TrainStallCamera).ScreenPointToRay(fingerPosition));
+		RaycastHit[] hits = Physics.RaycastAll(CameraManager.GetCameraMatchingCameraType(CameraType.TrainStallCamera).ScreenPointToRay(fingerPosition));
 		foreach(RaycastHit hit in hits) {
 			if(hit.collider == manipulateTrainArea)
 				return true;

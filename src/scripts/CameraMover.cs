@@ -253,9 +253,7 @@ public class CameraMover : MonoBehaviour, IPointerClickHandler, IBeginDragHandle
 
     public Ray GetFirstPersonTouchRay( Vector3 screenPosition )
     {
-        Ray ray = this._camera.ScreenPointToRay( screenPosition );
-
-        return ray;
+        return this._camera.ScreenPointToRay( screenPosition );
     }
 
     private Vector3 DetermineOffset(Vector3 from, Vector3 to)

@@ -243,9 +243,7 @@ public class PathingAI : AI
 
         PlaceOnPath(path, elapsedTime);
 
-        bool placementSucceed = PlaceFollowers(!flipped);
-
-        return placementSucceed;
+        return PlaceFollowers(!flipped);
     }
     private bool PlaceFollowers(bool needsPositionValidation)
     {
@@ -726,18 +724,17 @@ public override void AddStateData (PartStateData partStateData, LevelData levelD
         {
             if (hits[i].collider != null)
             {
-                Part p = ReferenceManager.GetPart(hits[i].collider);
-                if (p != null && p.HasSnapPoints)
+                Part hitPart = ReferenceManager.GetPart(hits[i].collider);
+                if (hitPart != null && hitPart.HasSnapPoints)
                 {
-                    SnapPoint s;
-                    s = ((VehicleMover)part.PartMover).GetClosestSnapPoint(part.Transform.position, p.snapPoints);
-                    if (s.CurrentPath != null)
+                    SnapPoint snapPoint = ((VehicleMover)part.PartMover).GetClosestSnapPoint(part.Transform.position, hitPart.snapPoints);
+                    if (snapPoint.CurrentPath != null)
                     {
                         Debug.Log("Found underlying path!");
-                        s = partStateData.currentPathIsReversed ? s.CurrentPath.to : s.CurrentPath.from;
+                        snapPoint = partStateData.currentPathIsReversed ? snapPoint.CurrentPath.to : snapPoint.CurrentPath.from;
 
                         _forwardPathHistory.Clear();
-                        AttachToPath(s.CurrentPath, _elapsedTime, partStateData.currentFlip < 0);
+                        AttachToPath(snapPoint.CurrentPath, _elapsedTime, partStateData.currentFlip < 0);
                         _currentDir = partStateData.currentDir;
                         _currentHeading = partStateData.currentHeading;
                         _currentSpeed = Tutorial.TutorialInProgress ? 0 : partStateData.currentSpeed;

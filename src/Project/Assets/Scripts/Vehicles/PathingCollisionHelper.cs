@@ -273,8 +273,7 @@ public class PathingCollisionHelper : MonoBehaviour
 		bool hasDetectedCollision = false;
 		if (_pathingAI.HasFollowers)
 		{
-			RaycastHit hit;
-			hit = new RaycastHit();
+			RaycastHit hit = new RaycastHit();
 			
 			Transform checkFromTransform = _pathingAI.Transform;
 			Path checkFromPath = _pathingAI.CurrentPath;
@@ -425,7 +424,6 @@ public class PathingCollisionHelper : MonoBehaviour
 	private bool CollisionCheckPoints(Vector3 point1, Vector3 point2, out RaycastHit hit, float maxDistance, Color debugColor, bool isPlacement = false)
 	{
 		Vector3 direction = (point2 - point1).normalized;
-		bool result = Physics.Raycast(point1, direction, out hit, maxDistance, Layers.allVehiclesMask);
-		return result;
+		return Physics.Raycast(point1, direction, out hit, maxDistance, Layers.allVehiclesMask);
 	}
 }

@@ -156,8 +156,8 @@ public class MissionManager : MonoBehaviour {
 			if (newMission.PreconditionsExist ()) {
 								
 				Part target;
-				int missionTargetQueIndex = missionTargetQueue.Count;
-				for (int i = 0; i < missionTargetQueIndex; i++) {// mission targets
+				int missionTargetQueueCount = missionTargetQueue.Count;
+				for (int i = 0; i < missionTargetQueueCount; i++) {// mission targets
 					target = missionTargetQueue.Dequeue();
 					if (target != null) {
 						
@@ -189,8 +189,8 @@ public class MissionManager : MonoBehaviour {
 		if (newMission.PreconditionsExist ()) {
 			
 			Part target;
-			int missionTargetQueIndex = missionTargetQueue.Count;
-			for (int i = 0; i < missionTargetQueIndex; i++) {// mission targets
+			int missionTargetQueueCount = missionTargetQueue.Count;
+			for (int i = 0; i < missionTargetQueueCount; i++) {// mission targets
 				target = missionTargetQueue.Dequeue();
 				if (newMission.CanBeAssignedTo (target)) {
 					

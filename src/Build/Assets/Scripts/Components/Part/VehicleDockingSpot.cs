@@ -46,8 +46,7 @@ public class VehicleDockingSpot : PartComponent
 
     public float GetDirectionalDockingOffset(Path dockingPath, PathingAI pathingAI)
     {
-        float t = ((dockingPath.ReversedInt * pathingAI.CurrentHeading * pathingAI.CurrentDir) < 0) ? (1 - dockingOffset) : dockingOffset;
-        return t;
+        return ((dockingPath.ReversedInt * pathingAI.CurrentHeading * pathingAI.CurrentDir) < 0) ? (1 - dockingOffset) : dockingOffset;
     }
 
     public bool IsFree()
