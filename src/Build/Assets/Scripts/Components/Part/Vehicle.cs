@@ -90,7 +90,7 @@ public class Vehicle : PartComponent, IHUDComponent
         base.Init(initializer);
 
         _ai = GetComponent<AI>();
-        _followerAI = _ai is FollowerAI ? _ai as FollowerAI : null;
+        _followerAI = _ai as FollowerAI;
         part.MakeVehicle(this);
 
         // HUD
