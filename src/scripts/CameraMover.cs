@@ -464,7 +464,7 @@ public class CameraMover : MonoBehaviour, IPointerClickHandler, IBeginDragHandle
 
         if (!WorldGrid.IsPositionWithinBounds(hitPoint))
         {
-            Vector3 point = WorldGrid.GetPositionWithinBounds2(hitPoint);
+            Vector3 point = WorldGrid.GetPositionWithinWorldBounds(hitPoint);
             Vector3 normalizedDirectionBetweenPlayerAndHit = Vector3.Normalize(point - hitPoint);
             float distanceBetweenPlayerAndHit = Vector3.Distance(hitPoint, point);
             Vector3 normalizedWithDist = normalizedDirectionBetweenPlayerAndHit * distanceBetweenPlayerAndHit;

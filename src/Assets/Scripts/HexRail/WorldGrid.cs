@@ -259,7 +259,7 @@ public class WorldGrid : MonoBehaviour
 		return position;
 	}
 
-	public static Vector3 GetPositionWithinBounds2(Vector3 position)
+	public static Vector3 GetPositionWithinWorldBounds(Vector3 position)
 	{
 		return instance.worldBounds.ClosestPoint(position);
 	}

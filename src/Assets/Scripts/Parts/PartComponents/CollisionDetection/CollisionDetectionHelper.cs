@@ -199,7 +199,7 @@ public class CollisionDetectionHelper : PartComponent
         point.z += box.size.z / 2.0f;
         
         point = RotateAroundPivot( point, boxOrigin + correctionOffset, boxRot );
-        boundsPoint = WorldGrid.GetPositionWithinBounds2( point );
+        boundsPoint = WorldGrid.GetPositionWithinWorldBounds( point );
 
         correctionOffset += new Vector3( boundsPoint.x - point.x, 0.0f, boundsPoint.z - point.z );
 
@@ -209,7 +209,7 @@ public class CollisionDetectionHelper : PartComponent
         point.z += box.size.z / 2.0f;
         
         point = RotateAroundPivot( point, boxOrigin + correctionOffset, boxRot );
-        boundsPoint = WorldGrid.GetPositionWithinBounds2( point );
+        boundsPoint = WorldGrid.GetPositionWithinWorldBounds( point );
 
         correctionOffset += new Vector3( boundsPoint.x - point.x, 0.0f, boundsPoint.z - point.z );
 
@@ -219,7 +219,7 @@ public class CollisionDetectionHelper : PartComponent
         point.z -= box.size.z / 2.0f;
         
         point = RotateAroundPivot( point, boxOrigin + correctionOffset, boxRot );
-        boundsPoint = WorldGrid.GetPositionWithinBounds2( point );
+        boundsPoint = WorldGrid.GetPositionWithinWorldBounds( point );
 
         correctionOffset += new Vector3( boundsPoint.x - point.x, 0.0f, boundsPoint.z - point.z );
 
@@ -229,7 +229,7 @@ public class CollisionDetectionHelper : PartComponent
         point.z -= box.size.z / 2.0f;
         
         point = RotateAroundPivot( point, boxOrigin + correctionOffset, boxRot );
-        boundsPoint = WorldGrid.GetPositionWithinBounds2( point );
+        boundsPoint = WorldGrid.GetPositionWithinWorldBounds( point );
 
         correctionOffset += new Vector3( boundsPoint.x - point.x, 0.0f, boundsPoint.z - point.z );
 
