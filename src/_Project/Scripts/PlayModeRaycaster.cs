@@ -78,8 +78,7 @@ public class PlayModeRaycaster : PhysicsRaycaster
 
     private void ProvidePlayerCameraWithEventData(PointerEventData eventData, List<RaycastResult> resultAppendList)
     {
-        GameObject objectToPopulate;
-        objectToPopulate = CameraManager.GetPlayCameraObject();
+        GameObject objectToPopulate = CameraManager.GetPlayCameraObject();
 
         var result = new RaycastResult
         {

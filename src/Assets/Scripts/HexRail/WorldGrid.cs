@@ -83,10 +83,10 @@ public class WorldGrid : MonoBehaviour
 		{
 			for (int x = 0; x < gridSide; x++)
 			{
-				GameObject instance = Instantiate(tile, spawnPosition, Quaternion.identity) as GameObject;
-				instance.transform.parent = parent;
+				GameObject tileObject = Instantiate(tile, spawnPosition, Quaternion.identity);
+				tileObject.transform.parent = parent;
 
-				GroundTile groundTile = instance.GetComponent<GroundTile>();
+				GroundTile groundTile = tileObject.GetComponent<GroundTile>();
 				groundTile.tileId = idCounter;
 
 				spawnedTiles.Add(groundTile);
@@ -107,9 +107,7 @@ public class WorldGrid : MonoBehaviour
 	{
 		float groundX = gridOrigin.x - (worldSize / 2 * gridSize) + (groundTileSize / 2);
 		float groundZ = gridOrigin.z - (worldSize / 2 * gridSize) + (groundTileSize / 2);
-		Vector3 groundPosition = new Vector3(groundX, -0.05f, groundZ);
-
-		return groundPosition;
+		return new Vector3(groundX, -0.05f, groundZ);
 	}
 
 	public static GroundTileData[] GetGroundDataMap()

@@ -557,7 +557,6 @@ internal struct SnapPointMatch {
     public float directionMatch;
 
     public override string ToString() {
-        string s = "SnapPointMatch, dist to snappoint " + distanceToSnapPoint + "; dist to mid " + distanceToMid + "; direction " + directionMatch;
-        return s;
+        return "SnapPointMatch, dist to snappoint " + distanceToSnapPoint + "; dist to mid " + distanceToMid + "; direction " + directionMatch;
     }
 }

@@ -135,8 +135,7 @@ public class BuildModeCameraMover : MonoBehaviour, IBeginDragHandler, IDragHandl
         if (instance != null && instance.buildModeCamera != null)
         {
             float unitsPerPixel = instance.buildModeCamera.orthographicSize * 2 / Screen.height;
-            Vector3 deltaAsUnits = new Vector3(pointerDelta.x * unitsPerPixel, 0, pointerDelta.y * unitsPerPixel);
-            return deltaAsUnits;
+            return new Vector3(pointerDelta.x * unitsPerPixel, 0, pointerDelta.y * unitsPerPixel);
         }
         return Vector3.zero;
     }
@@ -404,9 +403,7 @@ public class BuildModeCameraMover : MonoBehaviour, IBeginDragHandler, IDragHandl
         float raycastDist;
         WorldGrid.GridPlane.Raycast(ray, out raycastDist);
 
-        Vector3 hitPoint = ray.GetPoint(raycastDist);
-
-        return hitPoint;
+        return ray.GetPoint(raycastDist);
     }
 
     public void AdjustCameraFocusPoint(Vector3 newFocusPoint)

@@ -25,7 +25,7 @@ public class Ghost : PartComponent
     {
         if( ghostGameObject == null )
         {
-            ghostGameObject = (GameObject) Instantiate( part.GameObject, part.PartMover.FlatPosition + ( Vector3.up * 50.0f ), part.Transform.rotation );
+            ghostGameObject = Instantiate( part.GameObject, part.PartMover.FlatPosition + ( Vector3.up * 50.0f ), part.Transform.rotation );
             ghostGameObject.name += "(Ghost)";
             Part ghostPart = ghostGameObject.GetComponent<Part>();
 

@@ -40,7 +40,7 @@ public class PartCreator {
             }
         }
 
-        GameObject part = (GameObject)GameObject.Instantiate(loadedPart, position, rotation);
+        GameObject part = GameObject.Instantiate(loadedPart, position, rotation);
         part.transform.parent = parentGroup;
         Part partComponent = part.GetComponent<Part>();
         partComponent.Init(partStateData, levelData);
