@@ -1,7 +1,5 @@
-using System;
 using System.Collections;
 using UnityEngine;
-using Object = UnityEngine.Object;
 
 /// <summary>
 /// Specialized crane class for the big crane for larger units.
