@@ -1,6 +1,4 @@
-using System;
 using UnityEngine;
-using Object = UnityEngine.Object;
 
 /// <summary>
 /// Small utility class for the free slot indicator.
