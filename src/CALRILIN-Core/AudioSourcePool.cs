@@ -33,7 +33,7 @@ public class AudioSourcePool : MonoBehaviour {
 			AudioSource pooledSource;
 			for (int i = 0; i < _poolSize3D; i++) {
 
-				pooledSource = (AudioSource) Instantiate (Resources.Load<AudioSource>("Pooled3DAudioSource"));
+				pooledSource = Instantiate (Resources.Load<AudioSource>("Pooled3DAudioSource"));
 				pooledSource.transform.parent = _audioSourcePoolTransform;
 				_audioSources3D[i] = pooledSource;
 			}
@@ -41,7 +41,7 @@ public class AudioSourcePool : MonoBehaviour {
 			// Init 2d pool
 			for (int i = 0; i < _poolSize2D; i++) {
 				
-				pooledSource = (AudioSource) Instantiate (Resources.Load<AudioSource>("Pooled2DAudioSource"));
+				pooledSource = Instantiate (Resources.Load<AudioSource>("Pooled2DAudioSource"));
 				pooledSource.transform.parent = _audioSourcePoolTransform;
 				_audioSources2D[i] = pooledSource;
 			}

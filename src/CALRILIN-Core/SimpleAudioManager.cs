@@ -13,7 +13,7 @@ public class SimpleAudioManager : MonoBehaviour {
 				GameObject go = new GameObject("SimpleAudioManager (Gen)");
 				_instance = go.AddComponent<SimpleAudioManager>();
 				_instance._audioSource = _instance.gameObject.AddComponent<AudioSource>();
-				AudioMixer masterMixer = (AudioMixer)Resources.Load<AudioMixer>("BC2_MasterMixer");
+				AudioMixer masterMixer = Resources.Load<AudioMixer>("BC2_MasterMixer");
 				_instance._audioSource.outputAudioMixerGroup = masterMixer.FindMatchingGroups("Master/SFXSetting/SFX")[0];
 			}
 
