@@ -159,8 +159,7 @@ public class SaveLoadManager : MonoBehaviour {
 
 	static LevelData LoadLevelDataFromFile(string filename){
 		if (WonderIO.FileExists (filename, string.Empty)) {
-			LevelData levelData = WonderIO.LoadObject<LevelData> (filename, string.Empty);
-			return levelData;
+			return WonderIO.LoadObject<LevelData> (filename, string.Empty);
 		}
 
 		return null;

@@ -24,8 +24,8 @@ public class Fade : MonoBehaviour
 	{
 		if (instance==null)
 		{
-			GameObject g = (GameObject)Instantiate(Resources.Load("BaseComponent2/FadeCanvas"));
-			instance = g.GetComponent<Fade>();
+			GameObject fadeCanvas = (GameObject)Instantiate(Resources.Load("BaseComponent2/FadeCanvas"));
+			instance = fadeCanvas.GetComponent<Fade>();
 			instance.Setup(fromAlpha, toAlpha, time, color, onComplete);
 		}
 		else if(!instance.fading)

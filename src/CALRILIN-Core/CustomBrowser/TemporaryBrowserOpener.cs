@@ -7,8 +7,7 @@ public class BrowserOpener : MonoBehaviour {
 
 	public void OnButtonClicked()
 	{
-		InAppBrowser.DisplayOptions options;
-		options = new InAppBrowser.DisplayOptions();
+		InAppBrowser.DisplayOptions options = new InAppBrowser.DisplayOptions();
 		options.displayURLAsPageTitle = false;
 		options.pageTitle = "InAppBrowser example";
 

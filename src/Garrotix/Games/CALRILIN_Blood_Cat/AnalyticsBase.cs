@@ -45,7 +45,6 @@ public static class AnalyticsBase {
 
 	public static int UnixTimeStampNow() {
 		System.DateTime epochStart = new System.DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
-		int timestamp = (int)(System.DateTime.UtcNow - epochStart).TotalSeconds;
-		return timestamp;
+		return (int)(System.DateTime.UtcNow - epochStart).TotalSeconds;
 	}
 }
