@@ -14,10 +14,10 @@ public class CameraScroll : MonoBehaviour
 
     public void ScrollInput(Vector2 pos)
     {
-        var v2Multiplier = multiplier / 2;
+        var halfMultiplier = multiplier / 2;
         pos = pos * multiplier;
-        pos.x -= v2Multiplier; //half of the size of the plane on x-axis
-        pos.y -= v2Multiplier; //half of the size of the plane on y-axis
+        pos.x -= halfMultiplier; //half of the size of the plane on x-axis
+        pos.y -= halfMultiplier; //half of the size of the plane on y-axis
 
         objectToScroll.localPosition = new Vector3(pos.x, objectToScroll.localPosition.y, pos.y);
     }
